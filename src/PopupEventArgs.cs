@@ -18,5 +18,7 @@ namespace PocketTimeCard {
 			PopupPoint = pt;
 		}
 	}
+
+	public delegate void PopupEventHandler(object sender, PopupEventArgs e);
 	#endregion
 }

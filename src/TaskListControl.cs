@@ -573,4 +573,6 @@ namespace PocketTimeCard
       sNotes = str;
     }
   }
+
+  public delegate void NotesEventHandler(object sender, NotesEventArgs e);
 }

@@ -6,7 +6,8 @@ namespace PocketTimeCard
 	using System.Drawing.Imaging;
 	using System.Windows.Forms;
 	using Microsoft.WindowsCE.Forms;
-	using DateTimePickerControl;
+	using DateTimePicker = DateTimePickerControl.DateTimePicker;
+	using DateTimePickerFormat = DateTimePickerControl.DateTimePickerFormat;
 
 	/// <summary>
 	/// Summary description for frmSetReminderDate.

@@ -20,10 +20,6 @@ namespace PocketTimeCard
     using InTheHand.AdoceNet;
 
     using PocketTimeCard;
-    using PocketTimeCard.Exceptions;
-    using PocketTimeCard.Templates;
-    using PocketTimeCard.Projects;
-    using PocketTimeCard.Categories;
 
     #endregion
 

@@ -4,7 +4,8 @@ using System.Windows.Forms;
 using System.Collections;
 using System.IO;
 using Microsoft.WindowsCE.Forms;
-using DateTimePickerControl;
+using DateTimePicker = DateTimePickerControl.DateTimePicker;
+using DateTimePickerFormat = DateTimePickerControl.DateTimePickerFormat;
 using OpenNETCF.Diagnostics;
 
 

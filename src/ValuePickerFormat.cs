@@ -1,0 +1,4 @@
+namespace PocketTimeCard
+{
+	public enum ValuePickerFormat { General, Time }
+}
