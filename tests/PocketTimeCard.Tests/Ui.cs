@@ -163,6 +163,40 @@ namespace PocketTimeCard.Tests
 		}
 
 		/// <summary>
+		/// Clicks the form's menu item with that text.
+		/// </summary>
+		public static void Menu(Form f, string sText)
+		{
+			MenuItem item = FindMenu(f.Menu.MenuItems, sText);
+			Assert.True(item != null, "no menu item " + sText);
+			item.PerformClick();
+		}
+
+		static MenuItem FindMenu(Menu.MenuItemCollection items, string sText)
+		{
+			foreach (MenuItem item in items)
+			{
+				MenuItem found = item.Text == sText ? item : FindMenu(item.MenuItems, sText);
+				if (found != null)
+					return found;
+			}
+			return null;
+		}
+
+		/// <summary>
+		/// Taps a row of one of the program's list controls.
+		/// </summary>
+		public static void TapRow(Control list, int iRow)
+		{
+			list.Refresh();
+			int iHeight = Field<int>(list, "m_itemHeight");
+			MouseEventArgs e = new MouseEventArgs(MouseButtons.Left, 1, 20, iRow * iHeight + iHeight / 2, 0);
+			Call(list, "OnMouseDown", e);
+			Call(list, "OnMouseUp", e);
+			Call(list, "OnClick", EventArgs.Empty);
+		}
+
+		/// <summary>
 		/// Lets the UI thread handle what is waiting, such as paints.
 		/// </summary>
 		public static void Pump()
