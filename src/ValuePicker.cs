@@ -192,6 +192,9 @@ namespace PocketTimeCard
 			if (m_ListBox == null)
 			{
 				m_ListBox = new ListBox();
+				// The height set below leaves each row Height - 4 px; a desktop border would take
+				// that room and leave no whole row to show.
+				m_ListBox.BorderStyle = BorderStyle.None;
 				m_ListBox.SelectedIndexChanged += new EventHandler(m_ListBox_SelectedIndexChanged);
 				m_ListBox.KeyUp += new KeyEventHandler(m_DE_KeyUp);
 				m_ListBox.Visible = false;

@@ -635,12 +635,12 @@ namespace PocketTimeCard
 						string[] strCompare = (string[])arDataList[iCount];
 						if (m_settings.GetString("ContactsSortOrder") == "2")
 						{
-							if (strRecord[0].CompareTo(strCompare[0]) < 0)
+							if (strRecord[1].CompareTo(strCompare[1]) < 0)
 							{
 								arDataList.Insert(iCount, strRecord);
 								bInserted = true;
 							}
-							else if (strRecord[1].CompareTo(strCompare[1]) < 0)
+							else if (strRecord[0].CompareTo(strCompare[0]) < 0)
 							{
 								arDataList.Insert(iCount, strRecord);
 								bInserted = true;

@@ -512,7 +512,7 @@ namespace PocketTimeCard
 			// and reused after that.
 			CreateGdiObjects();
 			CreateMemoryBitmap();
-	  m_graphics.DrawImage(this.backgroundImage, this.tpInfo.ClientRectangle, this.tpInfo.Bounds, GraphicsUnit.Point);
+	  m_graphics.DrawImage(this.backgroundImage, this.tpInfo.ClientRectangle, this.tpInfo.Bounds, GraphicsUnit.Pixel);
 			m_graphics.DrawString("Date:",m_fNormal,m_brushFrame,8,44);
 			m_graphics.DrawString("Description:",m_fNormal,m_brushFrame,8,72);
 			m_graphics.DrawString("Category:",m_fNormal,m_brushFrame,8,128);
@@ -562,14 +562,14 @@ namespace PocketTimeCard
 		{
 			HidePopup(null,null);
 			// The Notes page paints straight to the screen without the off-screen bitmap.
-			e.Graphics.DrawImage(	backgroundImage, this.tpNotes.ClientRectangle, new Rectangle(tpNotes.Left, tpNotes.Top, tpNotes.Width, tpNotes.Height), GraphicsUnit.Point);
+			e.Graphics.DrawImage(	backgroundImage, this.tpNotes.ClientRectangle, new Rectangle(tpNotes.Left, tpNotes.Top, tpNotes.Width, tpNotes.Height), GraphicsUnit.Pixel);
 		}
 		private void tpTime_Paint(object sender, System.Windows.Forms.PaintEventArgs e)
 		{
 			HidePopup(null,null);
 			// m_graphics, m_bmp and m_brushFrame are created only in tpInfo_Paint, so this page
 			// draws into them only after the Info page has painted.
-			m_graphics.DrawImage(	backgroundImage, this.tpTime.ClientRectangle, new Rectangle(tpTime.Left, tpTime.Top, tpTime.Width, tpTime.Height), GraphicsUnit.Point);
+			m_graphics.DrawImage(	backgroundImage, this.tpTime.ClientRectangle, new Rectangle(tpTime.Left, tpTime.Top, tpTime.Width, tpTime.Height), GraphicsUnit.Pixel);
 
 			// The headers sit 20 pixels right of and 15 pixels above the first row, for example
 			// "Start" at (61, 35).

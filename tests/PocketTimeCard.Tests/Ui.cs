@@ -197,6 +197,26 @@ namespace PocketTimeCard.Tests
 		}
 
 		/// <summary>
+		/// Taps an entry of a picker's drop-down list.
+		/// </summary>
+		public static void TapList(ListBox list, int iIndex)
+		{
+			MouseEventArgs e = new MouseEventArgs(MouseButtons.Left, 1, 5, iIndex * list.ItemHeight + 4, 0);
+			list.Focus();
+			Call(list, "OnMouseDown", e);
+			Call(list, "OnMouseUp", e);
+		}
+
+		/// <summary>
+		/// Opens a picker's drop-down list by tapping its arrow; the list is returned.
+		/// </summary>
+		public static ListBox Drop(ValuePicker picker)
+		{
+			Call(picker, "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, picker.Width - 10, 5, 0));
+			return Field<ListBox>(picker, "m_ListBox");
+		}
+
+		/// <summary>
 		/// Lets the UI thread handle what is waiting, such as paints.
 		/// </summary>
 		public static void Pump()
