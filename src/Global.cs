@@ -33,10 +33,12 @@ namespace PocketTimeCard
 		}
 
 		/// <summary>
-		/// Creates the main form. An exception that escapes an event handler is shown in ErrorForm.
+		/// Creates the main form. An exception that escapes an event handler is shown in ErrorForm,
+		/// once however often the form is made.
 		/// </summary>
 		public static Form ShowTaskForm()
 		{
+			Application.ThreadException -= new ThreadExceptionEventHandler(ShowError);
 			Application.ThreadException += new ThreadExceptionEventHandler(ShowError);
 			return new frmMain();
 		}

@@ -69,7 +69,7 @@ namespace PocketTimeCard.Tests
 		static void Tick(object sender, EventArgs e)
 		{
 			List<Form> open = Application.OpenForms.Cast<Form>().Where(f => f.Visible && f.IsHandleCreated).ToList();
-			foreach (Form f in open.OfType<ErrorForm>())
+			foreach (Form f in open.OfType<ErrorForm>().Where(f => answers.Count == 0 || !answers.Peek().Key(f)))
 			{
 				failure = failure ?? "ErrorForm: " + f.Controls.OfType<TextBox>().First().Text;
 				f.Close();
@@ -201,7 +201,8 @@ namespace PocketTimeCard.Tests
 		/// </summary>
 		public static void TapList(ListBox list, int iIndex)
 		{
-			MouseEventArgs e = new MouseEventArgs(MouseButtons.Left, 1, 5, iIndex * list.ItemHeight + 4, 0);
+			list.TopIndex = iIndex;
+			MouseEventArgs e = new MouseEventArgs(MouseButtons.Left, 1, 5, (iIndex - list.TopIndex) * list.ItemHeight + 4, 0);
 			list.Focus();
 			Call(list, "OnMouseDown", e);
 			Call(list, "OnMouseUp", e);
@@ -214,6 +215,44 @@ namespace PocketTimeCard.Tests
 		{
 			Call(picker, "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, picker.Width - 10, 5, 0));
 			return Field<ListBox>(picker, "m_ListBox");
+		}
+
+		/// <summary>
+		/// Queues a pick of the context menu's item while the menu is shown.
+		/// </summary>
+		public static void Choose(ContextMenu menu, int iItem)
+		{
+			FieldInfo tracker = typeof(Menu).GetField("tracker", BindingFlags.NonPublic | BindingFlags.Instance);
+			Func<object, object> active = t => t.GetType().GetField("active", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(t);
+			answers.Enqueue(new KeyValuePair<Func<Form, bool>, Action<Form>>(f => f is frmMain && tracker.GetValue(menu) != null && (bool)active(tracker.GetValue(menu)), f =>
+			{
+				object t = tracker.GetValue(menu);
+				t.GetType().GetMethod("Deactivate", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(t, null);
+				menu.MenuItems[iItem].PerformClick();
+			}));
+		}
+
+		/// <summary>
+		/// Clicks a control through the message queue, as the mouse does.
+		/// </summary>
+		public static void PostClick(Control c)
+		{
+			Type xplat = typeof(Form).Assembly.GetType("System.Windows.Forms.XplatUI");
+			Type msg = typeof(Form).Assembly.GetType("System.Windows.Forms.Msg");
+			MethodInfo post = xplat.GetMethods(BindingFlags.Static | BindingFlags.NonPublic).First(m => m.Name == "PostMessage" && m.GetParameters().Length == 4);
+			foreach (int iMessage in new[] { 0x0201, 0x0202 })
+				post.Invoke(null, new object[] { c.Handle, Enum.ToObject(msg, iMessage), (IntPtr)(iMessage == 0x0201 ? 1 : 0), (IntPtr)((5 << 16) | 5) });
+		}
+
+		/// <summary>
+		/// Types into a picker and leaves it, as a person does.
+		/// </summary>
+		public static void Type(ValuePicker picker, string sText)
+		{
+			Call(picker, "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, 5, 5, 0));
+			TextBox box = Field<TextBox>(picker, "m_TextBox");
+			box.Text = sText;
+			Call(box, "OnLostFocus", EventArgs.Empty);
 		}
 
 		/// <summary>
