@@ -158,5 +158,28 @@ namespace PocketTimeCard.Tests
 				Assert.True(bNotes);
 			});
 		}
+	
+		[Fact]
+		public void TemplatesOpenIntoTheFormAndAreDeletedAfterAsking()
+		{
+			Ui.Run(() =>
+			{
+				Store();
+				TaskDB.SaveReportTemplate(new[] { "Monthly", "Favorite", "False", "Title", "By month", "NotesField", "True" });
+				TaskDB.SaveReportTemplate(new[] { "Weekly", "Favorite", "False", "Title", "By week" });
+				frmReport report = new frmReport();
+				report.Show();
+				Ui.When<frmTemplate>(f => { f.Refresh(); Ui.TapRow(Ui.Field<CustomMultiSelectListBox>(f, "lstTemplates"), 0); });
+				Ui.Click(report, "mnuOpenTemplate");
+				Assert.Equal("By month", Ui.Field<TextBox>(report, "txtTitle").Text);
+				Assert.True(Ui.Field<CheckBox>(report, "chkNotes").Checked);
+
+				Ui.When<frmTemplate>(f => { f.Refresh(); Ui.TapRow(Ui.Field<CustomMultiSelectListBox>(f, "lstTemplates"), 1); Ui.Menu(f, "Save"); });
+				Ui.Message("Yes");
+				Ui.Click(report, "mnuDeleteTemplate");
+				Assert.Equal("You are about to delete template 'Weekly'.\r\nAre you sure?", Ui.Messages[0]);
+				Assert.Equal(new[] { "Monthly" }, TaskDB.GetTemplateList().Cast<string>());
+			});
+		}
 	}
 }
