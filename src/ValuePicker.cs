@@ -21,7 +21,7 @@ namespace PocketTimeCard
 
 		private class Const
 		{
-			public static Size DropArrowSize;
+			public static Size DropArrowSize = new Size(7, 4);
 
 		}
 
