@@ -181,12 +181,13 @@ namespace PocketTimeCard.Tests
 					Ui.Pump();
 				Assert.Equal("Start Task", sOffered);
 				string sBegin = TaskDB.GoToATask(1)[7];
-				Assert.Equal(DateTime.Now.ToShortTimeString(), sBegin);
+				Assert.InRange(DateTime.Parse(sBegin), DateTime.Now.AddMinutes(-2), DateTime.Now);
 
 				Details(f => Ui.Menu(f, "Stop Task"));
 				TapTask(main);
 				string[] task = TaskDB.GoToATask(1);
-				Assert.Equal(new[] { sBegin, DateTime.Now.ToShortTimeString(), "0.0 hrs" }, new[] { task[7], task[8], task[6] });
+				Assert.Equal(new[] { sBegin, "0.0 hrs" }, new[] { task[7], task[6] });
+				Assert.InRange(DateTime.Parse(task[8]), DateTime.Parse(sBegin), DateTime.Now);
 			});
 		}
 
@@ -232,8 +233,12 @@ namespace PocketTimeCard.Tests
 				string[] items = times.Items.Cast<string>().ToArray();
 				Assert.Equal("12:00 AM", items[0]);
 				Assert.Equal("11:30 PM", items.Last());
-				Assert.True(items.Length == 49 || DateTime.Now.Minute % 30 == 0);
-				Assert.Contains(DateTime.Now.ToShortTimeString(), items);
+				// The time now is listed among the half hours, unless it is one of them.
+				string[] now = items.Where(i => !i.EndsWith("M")).ToArray();
+				Assert.Equal(48 + now.Length, items.Length);
+				Assert.True(now.Length == 1 || DateTime.Now.Minute % 30 == 0);
+				if (now.Length == 1)
+					Assert.InRange(DateTime.Parse(now[0]), DateTime.Now.AddMinutes(-2), DateTime.Now);
 				Ui.TapList(times, Array.IndexOf(items, "1:30 AM"));
 				Ui.Call(Ui.Field<TextBox>(begin, "m_TextBox"), "OnLostFocus", EventArgs.Empty);
 				Assert.Equal("1:30 AM", begin.Text);
