@@ -19,15 +19,6 @@ namespace PocketTimeCard.Tests
 				Ui.Field<ValuePicker>(f, "m_vp" + sNames[i]).Text = i < sTimes.Length ? sTimes[i] : "";
 		}
 
-		static frmMain MainWith(params string[][] tasks)
-		{
-			frmMain main = Ui.StartMain();
-			foreach (string[] task in tasks)
-				TaskDB.AddNewTask(task);
-			Ui.Call(main, "FillTaskList", DateTime.Today);
-			return main;
-		}
-
 		/// <summary>
 		/// Queues an answer for the task's details, once they are painted.
 		/// </summary>
@@ -88,7 +79,7 @@ namespace PocketTimeCard.Tests
 		{
 			Ui.Run(() =>
 			{
-				frmMain main = MainWith(Ui.Task(DateTime.Today, "Email", "", "", "", "8:00 AM"));
+				frmMain main = Ui.StartMain(Ui.Task(DateTime.Today, "Email", "", "", "", "8:00 AM"));
 				Ui.When<frmNewTask>(f => { Ui.Field<ValuePicker>(f, "m_vpDescription").Text = "Call"; Times(f, "9:00 AM"); Ui.Menu(f, "Save"); });
 				Ui.Message("Yes");
 				Ui.Click(main, "mnuNew");
@@ -104,7 +95,7 @@ namespace PocketTimeCard.Tests
 		{
 			Ui.Run(() =>
 			{
-				frmMain main = MainWith(Ui.Task(DateTime.Today, "Today's"), Ui.Task(DateTime.Today.AddDays(-1), "Yesterday's"),
+				frmMain main = Ui.StartMain(Ui.Task(DateTime.Today, "Today's"), Ui.Task(DateTime.Today.AddDays(-1), "Yesterday's"),
 					Ui.Task(DateTime.Today.AddDays(-7), "Last week's"));
 				Ui.Call(Ui.Field<PictureBox>(main, "pbPreviousDay"), "OnClick", EventArgs.Empty);
 				Assert.Equal(new[] { "Yesterday's" }, Ui.Listed(main));
@@ -125,7 +116,7 @@ namespace PocketTimeCard.Tests
 			{
 				string[] task = Ui.Task(DateTime.Today, "Write", "P", "C", "", "9:00 AM", "10:00 AM");
 				task[5] = string.Join(" ", Enumerable.Repeat("word", 400));
-				frmMain main = MainWith(task);
+				frmMain main = Ui.StartMain(task);
 				int[] pages = null;
 				Details(f =>
 				{
@@ -150,7 +141,7 @@ namespace PocketTimeCard.Tests
 		{
 			Ui.Run(() =>
 			{
-				frmMain main = MainWith(Ui.Task(DateTime.Today, "Write"));
+				frmMain main = Ui.StartMain(Ui.Task(DateTime.Today, "Write"));
 				Details(f => Ui.Menu(f, "Edit"));
 				Ui.When<frmNewTask>(f =>
 				{
@@ -168,7 +159,7 @@ namespace PocketTimeCard.Tests
 		{
 			Ui.Run(() =>
 			{
-				frmMain main = MainWith(Ui.Task(DateTime.Today, "Write"));
+				frmMain main = Ui.StartMain(Ui.Task(DateTime.Today, "Write"));
 				TaskListControl list = Ui.Field<TaskListControl>(main, "m_taskList");
 				list.Refresh();
 				int iHeight = Ui.Field<int>(list, "m_itemHeight");
@@ -196,7 +187,7 @@ namespace PocketTimeCard.Tests
 		{
 			Ui.Run(() =>
 			{
-				frmMain main = MainWith(Ui.Task(DateTime.Today, "Write", "P", "C", "1.0 hrs", "9:00 AM", "10:00 AM"));
+				frmMain main = Ui.StartMain(Ui.Task(DateTime.Today, "Write", "P", "C", "1.0 hrs", "9:00 AM", "10:00 AM"));
 				Details(f => Ui.Menu(f, "Copy to New Task"));
 				Ui.When<frmNewTask>(f => Ui.Menu(f, "Save"));
 				TapTask(main);

@@ -12,21 +12,12 @@ namespace PocketTimeCard.Tests
 	/// </summary>
 	public class ToolsTests
 	{
-		static frmMain MainWith(params string[][] tasks)
-		{
-			frmMain main = Ui.StartMain();
-			foreach (string[] task in tasks)
-				TaskDB.AddNewTask(task);
-			Ui.Call(main, "FillTaskList", DateTime.Today);
-			return main;
-		}
-
 		[Fact]
 		public void BackupThenRestoreAfterAskingAndABadFileGivesAMessage()
 		{
 			Ui.Run(() =>
 			{
-				frmMain main = MainWith(Ui.Task(DateTime.Today, "Kept"));
+				frmMain main = Ui.StartMain(Ui.Task(DateTime.Today, "Kept"));
 				string sBackup = Path.GetFullPath("backup.cdb");
 				Ui.File(sBackup);
 				Ui.Message("OK");
@@ -62,7 +53,7 @@ namespace PocketTimeCard.Tests
 		{
 			Ui.Run(() =>
 			{
-				frmMain main = MainWith(Ui.Task(DateTime.Today, "Kept"));
+				frmMain main = Ui.StartMain(Ui.Task(DateTime.Today, "Kept"));
 				string sNew = Path.GetFullPath("moved.cdb");
 				Ui.File(sNew);
 				Ui.Message("OK");
@@ -80,7 +71,7 @@ namespace PocketTimeCard.Tests
 		{
 			Ui.Run(() =>
 			{
-				frmMain main = MainWith(Ui.Task(DateTime.Today.AddDays(-2), "Old"), Ui.Task(DateTime.Today, "Today's"));
+				frmMain main = Ui.StartMain(Ui.Task(DateTime.Today.AddDays(-2), "Old"), Ui.Task(DateTime.Today, "Today's"));
 				string sArchive = Path.GetFullPath("archive.cdb");
 				Ui.File(sArchive);
 				Ui.When<frmArchive>(f =>

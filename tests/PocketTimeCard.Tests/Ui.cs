@@ -269,14 +269,18 @@ namespace PocketTimeCard.Tests
 
 		/// <summary>
 		/// Starts the program's main form as Main does: the register form is answered with
-		/// Preview.
+		/// Preview. The tasks given are then stored and today's list is filled again.
 		/// </summary>
-		public static frmMain StartMain()
+		public static frmMain StartMain(params string[][] tasks)
 		{
 			When<frmRegister>(f => Button(f, "Preview").PerformClick());
 			frmMain main = (frmMain)Global.ShowTaskForm();
 			main.Show();
 			Pump();
+			foreach (string[] task in tasks)
+				TaskDB.AddNewTask(task);
+			if (tasks.Length > 0)
+				Call(main, "FillTaskList", DateTime.Today);
 			return main;
 		}
 
