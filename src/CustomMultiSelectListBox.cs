@@ -255,8 +255,9 @@ namespace PocketTimeCard {
 		protected override void OnMouseMove(MouseEventArgs e) {
 			int dragitem = HitTest(e.X, e.Y);
 			// Toggles only when the pointer reaches a row other than the last one toggled, so
-			// staying in a row flips it once. Returning to an earlier row flips it again.
-			if (dragitem != -1 && dragitem != m_dragitem) {
+			// staying in a row flips it once. Returning to an earlier row flips it again. A mouse
+			// that moves with no button down flips nothing.
+			if (dragitem != -1 && dragitem != m_dragitem && e.Button != MouseButtons.None) {
 				m_dragitem = dragitem;
 
                 CustomMultiSelectListItem item = m_list[dragitem] as CustomMultiSelectListItem;

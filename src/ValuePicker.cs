@@ -314,8 +314,9 @@ namespace PocketTimeCard
 
 			m_TextBox.Focus();
 			this.Invalidate();
-			// Reselects the inserted time after focus has moved to the editor.
-			if (m_iCurrentTimeIndex != -1)
+			// Reselects the inserted time in an open list after focus has moved to the editor. A
+			// closed list keeps its selection, which would otherwise write into the field.
+			if (m_ListBox.Visible && m_iCurrentTimeIndex != -1)
 			{
 				this.m_ListBox.SelectedIndex = this.m_iCurrentTimeIndex;
 			}
@@ -559,8 +560,9 @@ namespace PocketTimeCard
 				m_TextBox.Text = "";
 			}
 
-			// If focus moved into the list, the editor stays open so the pick can land in it.
-			if (!m_ListBox.Focused)
+			// If focus moved into the list, the editor stays open so the pick can land in it. A mouse
+			// click makes the list the form's active control before the list has the focus.
+			if (!m_ListBox.Focused && ((ContainerControl)this.TopLevelControl).ActiveControl != m_ListBox)
 			{
 				m_TextBox.Hide();
 				m_ListBox.Hide();	

@@ -122,7 +122,12 @@ namespace PocketTimeCard.Tests
 
 				Ui.When<frmAddCustom>(f =>
 				{
-					Ui.TapRow(Ui.Field<CustomMultiSelectListBox>(f, "lstCustom"), 0);
+					CustomMultiSelectListBox custom = Ui.Field<CustomMultiSelectListBox>(f, "lstCustom");
+					custom.Refresh();
+					int iHeight = Ui.Field<int>(custom, "m_itemHeight");
+					// A mouse that passes over a row with no button down ticks nothing.
+					Ui.PostMove(custom, 20, iHeight + iHeight / 2);
+					Ui.PostClick(custom, 20, iHeight / 2);
 					Ui.Menu(f, "Delete");
 				});
 				Ui.Click(lookup, "mnuDeleteCustom");

@@ -216,12 +216,26 @@ namespace PocketTimeCard.Tests
 				frmMain main = Ui.StartMain();
 				Ui.When<frmNewTask>(f => { Ui.Type(Ui.Field<ValuePicker>(f, "m_vpProject"), "Apollo"); Times(f); Ui.Menu(f, "Save"); });
 				Ui.Click(main, "mnuNew");
-				frmNewTask task = new frmNewTask();
-				task.Show();
-				Assert.Equal(new[] { "Lookup Project...", "Apollo" }, Ui.Drop(Ui.Field<ValuePicker>(task, "m_vpProject")).Items.Cast<string>());
-				ValuePicker begin = Ui.Field<ValuePicker>(task, "m_vpBegin1");
-				ListBox times = Ui.Drop(begin);
-				string[] items = times.Items.Cast<string>().ToArray();
+				string[] projects = null, items = null;
+				string sPicked = null;
+				Ui.When<frmNewTask>(f =>
+				{
+					ListBox list = Ui.Drop(Ui.Field<ValuePicker>(f, "m_vpProject"));
+					projects = list.Items.Cast<string>().ToArray();
+					Ui.TapList(list, 1);
+					Ui.Field<TabControl>(f, "tcMain").SelectedIndex = 1;
+					ValuePicker begin = Ui.Field<ValuePicker>(f, "m_vpBegin1");
+					ListBox times = Ui.Drop(begin);
+					items = times.Items.Cast<string>().ToArray();
+					Ui.TapList(times, Array.IndexOf(items, "1:30 AM"));
+					// Entering the field again and leaving it keeps the picked time.
+					Ui.PostClick(begin);
+					Ui.PostClick(Ui.Field<ValuePicker>(f, "m_vpEnd1"));
+					sPicked = begin.Text;
+					Ui.Menu(f, "Save");
+				});
+				Ui.Click(main, "mnuNew");
+				Assert.Equal(new[] { "Lookup Project...", "Apollo" }, projects);
 				Assert.Equal("12:00 AM", items[0]);
 				Assert.Equal("11:30 PM", items.Last());
 				// The time now is listed among the half hours, unless it is one of them.
@@ -230,9 +244,9 @@ namespace PocketTimeCard.Tests
 				Assert.True(now.Length == 1 || DateTime.Now.Minute % 30 == 0);
 				if (now.Length == 1)
 					Assert.InRange(DateTime.Parse(now[0]), DateTime.Now.AddMinutes(-2), DateTime.Now);
-				Ui.TapList(times, Array.IndexOf(items, "1:30 AM"));
-				Ui.Call(Ui.Field<TextBox>(begin, "m_TextBox"), "OnLostFocus", EventArgs.Empty);
-				Assert.Equal("1:30 AM", begin.Text);
+				Assert.Equal("1:30 AM", sPicked);
+				string[] task = TaskDB.GoToATask(2);
+				Assert.Equal(new[] { "Apollo", "1:30 AM" }, new[] { task[3], task[7] });
 			});
 		}
 

@@ -197,23 +197,20 @@ namespace PocketTimeCard.Tests
 		}
 
 		/// <summary>
-		/// Taps an entry of a picker's drop-down list.
+		/// Clicks an entry of a picker's drop-down list.
 		/// </summary>
 		public static void TapList(ListBox list, int iIndex)
 		{
 			list.TopIndex = iIndex;
-			MouseEventArgs e = new MouseEventArgs(MouseButtons.Left, 1, 5, (iIndex - list.TopIndex) * list.ItemHeight + 4, 0);
-			list.Focus();
-			Call(list, "OnMouseDown", e);
-			Call(list, "OnMouseUp", e);
+			PostClick(list, 5, (iIndex - list.TopIndex) * list.ItemHeight + 4);
 		}
 
 		/// <summary>
-		/// Opens a picker's drop-down list by tapping its arrow; the list is returned.
+		/// Opens a picker's drop-down list by clicking its arrow; the list is returned.
 		/// </summary>
 		public static ListBox Drop(ValuePicker picker)
 		{
-			Call(picker, "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, picker.Width - 10, 5, 0));
+			PostClick(picker, picker.Width - 10, 5);
 			return Field<ListBox>(picker, "m_ListBox");
 		}
 
@@ -233,15 +230,29 @@ namespace PocketTimeCard.Tests
 		}
 
 		/// <summary>
-		/// Clicks a control through the message queue, as the mouse does.
+		/// Clicks a control through the message queue, as the mouse does, and lets it be handled.
 		/// </summary>
-		public static void PostClick(Control c)
+		public static void PostClick(Control c, int x = 5, int y = 5)
+		{
+			Post(c, x, y, 0x0201, 0x0202);
+		}
+
+		/// <summary>
+		/// Moves the mouse over a control with no button down.
+		/// </summary>
+		public static void PostMove(Control c, int x, int y)
+		{
+			Post(c, x, y, 0x0200);
+		}
+
+		static void Post(Control c, int x, int y, params int[] iMessages)
 		{
 			Type xplat = typeof(Form).Assembly.GetType("System.Windows.Forms.XplatUI");
 			Type msg = typeof(Form).Assembly.GetType("System.Windows.Forms.Msg");
 			MethodInfo post = xplat.GetMethods(BindingFlags.Static | BindingFlags.NonPublic).First(m => m.Name == "PostMessage" && m.GetParameters().Length == 4);
-			foreach (int iMessage in new[] { 0x0201, 0x0202 })
-				post.Invoke(null, new object[] { c.Handle, Enum.ToObject(msg, iMessage), (IntPtr)(iMessage == 0x0201 ? 1 : 0), (IntPtr)((5 << 16) | 5) });
+			foreach (int iMessage in iMessages)
+				post.Invoke(null, new object[] { c.Handle, Enum.ToObject(msg, iMessage), (IntPtr)(iMessage == 0x0201 ? 1 : 0), (IntPtr)((y << 16) | x) });
+			Pump();
 		}
 
 		/// <summary>
