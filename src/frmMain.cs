@@ -414,7 +414,7 @@ namespace PocketTimeCard
             dlg.FilterIndex = 1;
             dlg.ShowDialog();
 
-            if (dlg.FileName != string.Empty && dlg.FileName != TaskDB.DBName())
+            if (dlg.FileName != string.Empty && Path.GetFullPath(dlg.FileName) != Path.GetFullPath(TaskDB.DBName()))
             {
                 if (File.Exists(dlg.FileName))
                     File.Delete(dlg.FileName);
@@ -428,7 +428,7 @@ namespace PocketTimeCard
                     MessageBox.Show("Unable to move data file to '" + dlg.FileName + "'.\r\n" + "Please try again.", Global.Const.AppName, MessageBoxButtons.OK, MessageBoxIcon.Error, MessageBoxDefaultButton.Button1);
             }
             else
-                if (dlg.FileName == TaskDB.DBName())
+                if (dlg.FileName != string.Empty && Path.GetFullPath(dlg.FileName) == Path.GetFullPath(TaskDB.DBName()))
                 MessageBox.Show("Success moving database file to '" + dlg.FileName + "'.", Global.Const.AppName, MessageBoxButtons.OK, MessageBoxIcon.Information, MessageBoxDefaultButton.Button1);
 
             dlg = null;

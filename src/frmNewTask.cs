@@ -236,12 +236,16 @@ namespace PocketTimeCard
 			TaskDB.SetHistoryValues("Category",m_vpCategory.ListValues,1);
 			TaskDB.SetHistoryValues("Project",m_vpProject.ListValues,1);
 			backgroundImage.Dispose();
-			m_bmp.Dispose();
-			m_graphics.Dispose();
-			m_brushFore.Dispose();
-			m_brushDisabled.Dispose();
-			m_brushFrame.Dispose();
-			m_penFrame.Dispose();
+			// The bitmap, graphics, brushes and pen are made by the first paint of the Info page.
+			if (m_bmp != null)
+			{
+				m_bmp.Dispose();
+				m_graphics.Dispose();
+				m_brushFore.Dispose();
+				m_brushDisabled.Dispose();
+				m_brushFrame.Dispose();
+				m_penFrame.Dispose();
+			}
 			m_vpDescription.Dispose();
 			m_vpProject.Dispose();
 			m_vpCategory.Dispose();

@@ -1060,6 +1060,7 @@ namespace PocketTimeCard
 			if( sName == string.Empty )
 			{
 				m_bSkipSIP = false;
+				frmT.Dispose();
 				return;
 			}
 			ArrayList ar = TaskDB.GetReportTemplate( sName );
@@ -1200,6 +1201,7 @@ namespace PocketTimeCard
             if (frmT.SelectedTemplate == string.Empty)
 			{
 				m_bSkipSIP = false;
+				frmT.Dispose();
 				return;
 			}
 			// calculate the jagged array position
@@ -1277,6 +1279,7 @@ namespace PocketTimeCard
 
 			// pull back the template selected
             string sName = frmT.SelectedTemplate;
+            frmT.Dispose();
             if (sName != string.Empty)
 			{
 				// The default button is No, so a stray tap keeps the template.

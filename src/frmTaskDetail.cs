@@ -206,10 +206,14 @@ namespace PocketTimeCard
 			base.Dispose (disposing);
 			backgroundImage.Dispose();
 			backgroundImage = null;
-			m_bmp.Dispose();
-			m_bmp = null;
-			m_g.Dispose();
-			m_g = null;
+			// The bitmap and its graphics are made by the first paint.
+			if (m_g != null)
+			{
+				m_bmp.Dispose();
+				m_bmp = null;
+				m_g.Dispose();
+				m_g = null;
+			}
 		}
 
 		#region Windows Form Designer generated code

@@ -160,6 +160,23 @@ namespace PocketTimeCard.Tests
 		}
 	
 		[Fact]
+		public void ACancelledTemplateSaveAndClosingTheProgramLeaveNoFormToTheFinalizer()
+		{
+			Ui.Run(() =>
+			{
+				frmMain main = Ui.StartMain();
+				frmTemplate template = null;
+				Ui.When<frmReport>(f => { Ui.Click(f, "mnuSaveTemplate"); f.Close(); });
+				Ui.When<frmTemplate>(f => { template = f; Ui.Menu(f, "Cancel"); });
+				Ui.Click(main, "mnuCustomReport");
+				main.Close();
+				Assert.True(template.IsDisposed);
+				// The task form that New never opened is left to the finalizer when the program ends.
+				Ui.Field<frmNewTask>(main, "m_frmEditTask").Dispose();
+			});
+		}
+
+		[Fact]
 		public void TemplatesOpenIntoTheFormAndAreDeletedAfterAsking()
 		{
 			Ui.Run(() =>

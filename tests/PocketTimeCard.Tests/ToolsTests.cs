@@ -49,16 +49,22 @@ namespace PocketTimeCard.Tests
 		}
 
 		[Fact]
-		public void MoveDataFileKeepsTheTasksAtTheNewPath()
+		public void MoveDataFileKeepsTheTasksAtTheNewPathAndOntoItselfKeepsThemToo()
 		{
 			Ui.Run(() =>
 			{
 				frmMain main = Ui.StartMain(Ui.Task(DateTime.Today, "Kept"));
+				Ui.File(Path.GetFullPath("PTimeCard.cdb"));
+				Ui.Message("OK");
+				Ui.Message("OK");
+				Ui.Click(main, "mnuMoveDB");
+				Assert.Equal("Kept", TaskDB.GoToATask(1)[2]);
+
 				string sNew = Path.GetFullPath("moved.cdb");
 				Ui.File(sNew);
 				Ui.Message("OK");
 				Ui.Click(main, "mnuMoveDB");
-				Assert.Equal("Success moving database file to '" + sNew + "'.", Ui.Messages[0]);
+				Assert.Equal("Success moving database file to '" + sNew + "'.", Ui.Messages[2]);
 				Assert.Equal(sNew, TaskDB.DBName());
 				Assert.False(File.Exists("PTimeCard.cdb"));
 				Ui.Call(main, "FillTaskList", DateTime.Today);
@@ -97,6 +103,18 @@ namespace PocketTimeCard.Tests
 				Ui.Click(main, "mnuArchiveRestore");
 				Assert.Equal(new[] { "Success archiving data", "Success restoring archive",
 					"'" + Path.GetFullPath("list.txt") + "' is an invalid archive file.\r\nUnable to restore archive." }, Ui.Messages);
+			});
+		}
+
+		[Fact]
+		public void ArchiveOnAnEmptyDataFileOpensTheRangeForm()
+		{
+			Ui.Run(() =>
+			{
+				frmMain main = Ui.StartMain();
+				Ui.File(Path.GetFullPath("archive.cdb"));
+				Ui.When<frmArchive>(f => Ui.Menu(f, "Cancel"));
+				Ui.Click(main, "mnuArchive");
 			});
 		}
 
