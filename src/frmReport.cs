@@ -144,7 +144,7 @@ namespace PocketTimeCard
 			this.tcQuery = new System.Windows.Forms.TabControl();
 			// define control
 			this.tcQuery.SelectedIndex = 0;
-            this.tcQuery.Size = new System.Drawing.Size(240, this.Height);
+            this.tcQuery.Size = new System.Drawing.Size(this.Width, this.Height);
 			this.tcQuery.SelectedIndexChanged += new System.EventHandler(this.tcQuery_SelectedIndexChanged);
 			// add to form
 			this.tcQuery.Parent = this;
@@ -195,7 +195,7 @@ namespace PocketTimeCard
 			#region label
 			this.lblProjects = new System.Windows.Forms.Label();
 			this.lblProjects.Location = new System.Drawing.Point(4, 4);
-			this.lblProjects.Size = new System.Drawing.Size(140, 16);
+			this.lblProjects.Size = new System.Drawing.Size(140, 17);
 			this.lblProjects.Font = new Font( "Tahoma",9.75F,FontStyle.Bold );
 			this.lblProjects.Text = "Projects to Report:";
 			// add to control
@@ -203,8 +203,8 @@ namespace PocketTimeCard
 			#endregion
 			#region check all
 			this.chkAllProjects = new System.Windows.Forms.CheckBox();
-			this.chkAllProjects.Location = new System.Drawing.Point(160, 4);
-			this.chkAllProjects.Size = new System.Drawing.Size(120, 15);
+			this.chkAllProjects.Location = new System.Drawing.Point(166, 4);
+			this.chkAllProjects.Size = new System.Drawing.Size(120, 17);
 			this.chkAllProjects.Font = new Font( "Tahoma",9.75F,FontStyle.Bold );
 			this.chkAllProjects.Text = "Select All";
 			this.chkAllProjects.Click += new System.EventHandler(this.chkAllProjects_Click);
@@ -234,7 +234,7 @@ namespace PocketTimeCard
 			#region label
 			this.lblCategories = new System.Windows.Forms.Label();
 			this.lblCategories.Location = new System.Drawing.Point(4, 4);
-			this.lblCategories.Size = new System.Drawing.Size(140, 16);
+			this.lblCategories.Size = new System.Drawing.Size(160, 17);
 			this.lblCategories.Font = new Font( "Tahoma",9.75F,FontStyle.Bold );
 			this.lblCategories.Text = "Categories to Report:";
 			// add to control
@@ -242,8 +242,8 @@ namespace PocketTimeCard
 			#endregion
 			#region check all
 			this.chkAllCategories = new System.Windows.Forms.CheckBox();
-			this.chkAllCategories.Location = new System.Drawing.Point(160, 4);
-			this.chkAllCategories.Size = new System.Drawing.Size(120, 15);
+			this.chkAllCategories.Location = new System.Drawing.Point(166, 4);
+			this.chkAllCategories.Size = new System.Drawing.Size(120, 17);
 			this.chkAllCategories.Font = new Font( "Tahoma",9.75F,FontStyle.Bold );
 			this.chkAllCategories.Text = "Select All";
 			this.chkAllCategories.Click += new System.EventHandler(this.chkAllCategories_Click);

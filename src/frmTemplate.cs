@@ -97,7 +97,7 @@ namespace PocketTimeCard
 			//
 			this.lblTemplate = new System.Windows.Forms.Label();
 			this.lblTemplate.Location = new System.Drawing.Point(4, 4);
-			this.lblTemplate.Size = new System.Drawing.Size(this.Width-4, 16);
+			this.lblTemplate.Size = new System.Drawing.Size(this.Width-4, 17);
 			this.lblTemplate.Font = new System.Drawing.Font("Tahoma", 9.75F, FontStyle.Bold);
 			this.lblTemplate.Text = "Save Settings as Template Named:";
 			this.lblTemplate.Parent = this;
@@ -116,7 +116,7 @@ namespace PocketTimeCard
 			//
 			this.chkSaveAsFavorite = new System.Windows.Forms.CheckBox();
 			this.chkSaveAsFavorite.Location = new System.Drawing.Point(4, 46);
-			this.chkSaveAsFavorite.Size = new System.Drawing.Size(240, 15);
+			this.chkSaveAsFavorite.Size = new System.Drawing.Size(240, 17);
 			this.chkSaveAsFavorite.Font = new System.Drawing.Font("Tahoma", 9.75F, FontStyle.Regular);
 			this.chkSaveAsFavorite.Text = "Show in report menu";
 			this.chkSaveAsFavorite.Parent = this;
@@ -126,7 +126,7 @@ namespace PocketTimeCard
 			//
 			this.lblList = new System.Windows.Forms.Label();
 			this.lblList.Location = new System.Drawing.Point(4,65);
-			this.lblList.Size = new System.Drawing.Size(120, 16);
+			this.lblList.Size = new System.Drawing.Size(150, 17);
 			this.lblList.Font = new System.Drawing.Font("Tahoma", 9.75F, FontStyle.Bold);
 			this.lblList.Text = "Current Templates:";
 			this.lblList.Parent = this;
@@ -191,7 +191,7 @@ namespace PocketTimeCard
 			//
 			this.lblTemplate = new System.Windows.Forms.Label();
 			this.lblTemplate.Location = new System.Drawing.Point(4, 4);
-			this.lblTemplate.Size = new System.Drawing.Size(this.Width-4, 16);
+			this.lblTemplate.Size = new System.Drawing.Size(this.Width-4, 17);
 			this.lblTemplate.Font = new System.Drawing.Font("Tahoma", 9.75F, FontStyle.Bold);
 			this.lblTemplate.Text = "Select Template to Delete:";
 			this.lblTemplate.Parent = this;
@@ -211,7 +211,7 @@ namespace PocketTimeCard
 			//
 			this.lblList = new System.Windows.Forms.Label();
 			this.lblList.Location = new System.Drawing.Point(4,46);
-			this.lblList.Size = new System.Drawing.Size(120, 16);
+			this.lblList.Size = new System.Drawing.Size(150, 17);
 			this.lblList.Font = new System.Drawing.Font("Tahoma", 9.75F, FontStyle.Bold);
 			this.lblList.Text = "Current Templates:";
 			this.lblList.Parent = this;
@@ -256,7 +256,7 @@ namespace PocketTimeCard
 			//
 			this.lblTemplate = new System.Windows.Forms.Label();
 			this.lblTemplate.Location = new System.Drawing.Point(4, 4);
-			this.lblTemplate.Size = new System.Drawing.Size(this.Width-4, 16);
+			this.lblTemplate.Size = new System.Drawing.Size(this.Width-4, 17);
 			this.lblTemplate.Font = new System.Drawing.Font("Tahoma", 9.75F, FontStyle.Bold);
 			this.lblTemplate.Text = "Select Template to Open:";
 			this.lblTemplate.Parent = this;
