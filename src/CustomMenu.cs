@@ -80,7 +80,7 @@ namespace PocketTimeCard {
             // Text is inset by DRAW_OFFSET, and a selected row is shifted one more pixel right and
             // down.
             rc.X += DRAW_OFFSET;
-            if (e.State == OpenNETCF.Windows.Forms.DrawItemState.Selected) {
+            if ((e.State & OpenNETCF.Windows.Forms.DrawItemState.Selected) == OpenNETCF.Windows.Forms.DrawItemState.Selected) {
                 e.DrawBackground(SystemColors.Highlight);
                 rc.X += 1;
                 rc.Y += 1;

@@ -80,6 +80,10 @@ namespace PocketTimeCard {
 
         protected override void Dispose(bool disposing) {
             // Each field is nulled after disposal, so a second call skips it.
+            if (backgroundImage != null) {
+                backgroundImage.Dispose();
+                backgroundImage = null;
+            }
             if (m_scrollBar != null) {
                 m_scrollBar.Dispose();
                 m_scrollBar = null;
@@ -350,8 +354,8 @@ namespace PocketTimeCard {
             // 20-7+1 = 14. Rows 14 to 19 then show, with background below.
             m_scrollBar.Maximum = m_list.Count;
             m_scrollBar.LargeChange = Math.Max(m_visibleCount-1,1);
-            // Disabled while every item fits on screen.
-            m_scrollBar.Enabled = (m_visibleCount < m_list.Count) ? true : false;
+            // Disabled while every item fits on screen in whole rows.
+            m_scrollBar.Enabled = (this.Height / m_itemHeight < m_list.Count) ? true : false;
             // Setting Value raises ValueChanged when it differs, which stores the same value back
             // and invalidates.
             m_scrollBar.Value = m_scrollValue;
@@ -441,7 +445,7 @@ namespace PocketTimeCard {
                 // Returns -1 once the list ends, or once rows pass the control's bottom.
                 if (index >= m_list.Count)
                     return -1;
-				if (y > top  && y < top + m_itemHeight) {
+				if (y >= top  && y < top + m_itemHeight) {
 					return index;
 				}
                 top += m_itemHeight;

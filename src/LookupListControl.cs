@@ -124,6 +124,8 @@ namespace PocketTimeCard
 				m_bmp = null;
 			}
 			// free icons array
+			if (m_icons != null)
+				m_icons[0].Dispose();
 			m_icons = null;
 			m_iconAttributes = null;
 			// free GDI-objects

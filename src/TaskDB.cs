@@ -80,7 +80,7 @@ namespace PocketTimeCard
 
             // create the database
             rs = new Recordset();
-            sCreate = "CREATE DATABASE '" + sFileName + "'";
+            sCreate = "CREATE DATABASE '" + TaskDB.FormatForInsertion(sFileName) + "'";
             rs.Open(sCreate);
             if (rs.State == (int)ConnectionState.Open)
             {
@@ -375,8 +375,10 @@ namespace PocketTimeCard
                 rsHs = cn.Execute("select HISTORY_TYPE, ITEM_NUMBER, HISTORY_DESCRIPTION from PTC_HISTORY");
 
                 // All three source recordsets are opened before the live file is touched, so a
-                // backup that cannot be read returns false with nothing deleted.
+                // backup that cannot be read returns false with nothing deleted. The wipe and the
+                // copy are one transaction: a row that fails leaves the live data as it was.
                 cn2.Open(TaskDB.DBName());
+                cn2.ExecuteNonQuery("begin transaction");
 
                 // wipe then restore the task data
                 cn2.ExecuteNonQuery("delete from PTC_TASK");
@@ -508,12 +510,14 @@ namespace PocketTimeCard
                 }
                 rsHs.Dispose();
                 rsHs = null;
+                cn2.ExecuteNonQuery("commit transaction");
                 TaskDB.Commit(ref cn, sDBName);
                 TaskDB.Commit(ref cn2, TaskDB.DBName());
                 return true;
             }
             catch
             {
+                // Closing the live file's connection rolls back an unfinished restore.
                 TaskDB.Commit(ref cn, sDBName);
                 TaskDB.Commit(ref cn2, TaskDB.DBName());
                 return false;
@@ -644,8 +648,10 @@ namespace PocketTimeCard
             Connection cn = new Connection();
             try
             {
-                // GetNextValue returns -1 on failure, and that value is then used as the id.
+                // GetNextValue returns -1 on failure; then nothing is saved.
                 int iNewPK = TaskDB.GetNextValue();
+                if (iNewPK == -1)
+                    return string.Empty;
                 NewPK = iNewPK.ToString();
                 string sInsert = "Insert into PTC_TASK (TASK_ID, TASK_DATE, TASK_DESCRIPTION, CHARGE, " +
                                       "CATEGORY, NOTES, ELAPSED_TIME, BEGIN_TIME_1, END_TIME_1, " +
@@ -675,9 +681,8 @@ namespace PocketTimeCard
             catch (Exception)
             {
                 TaskDB.Commit(ref cn, TaskDB.DBName());
-                // The computed id is returned even when the insert threw, so the return value
-                // alone does not show success.
-                return NewPK;
+                // No id when the insert threw: no task was saved.
+                return string.Empty;
             }
         }
 
@@ -749,8 +754,6 @@ namespace PocketTimeCard
         /// </summary>
         public static void Update(string[] rs)
         {
-            // Delete then insert the new data
-            TaskDB.Delete(int.Parse(rs[0].ToString()));
             string strSQL = "Insert into PTC_TASK (TASK_ID, TASK_DATE, TASK_DESCRIPTION, CHARGE, " +
                                 "CATEGORY, NOTES, ELAPSED_TIME, BEGIN_TIME_1, END_TIME_1, " +
                                 "BEGIN_TIME_2, END_TIME_2, BEGIN_TIME_3, END_TIME_3, " +
@@ -776,7 +779,12 @@ namespace PocketTimeCard
             try
             {
                 cn.Open(TaskDB.DBName());
+                // Delete then insert the new data, in one transaction: when the insert fails,
+                // closing the connection rolls the delete back and the old row stays.
+                cn.ExecuteNonQuery("begin transaction");
+                cn.ExecuteNonQuery("delete PTC_TASK where TASK_ID=" + int.Parse(rs[0].ToString()).ToString());
                 cn.ExecuteNonQuery(strSQL);
+                cn.ExecuteNonQuery("commit transaction");
                 TaskDB.Commit(ref cn, TaskDB.DBName());
             }
             catch (Exception)
@@ -1147,17 +1155,18 @@ namespace PocketTimeCard
             Connection cn = new Connection();
             cn.Open(TaskDB.DBName());
 
-            dtEnumerator = dtEnd - dtBegin;
+            // Whole days between the dates; a begin after the end gives no rows.
+            dtEnumerator = dtEnd.Date - dtBegin.Date;
 
             // make an array of strings 4 columns plus eleven per day
-            sValues = new string[4 + int.Parse(dtEnumerator.TotalDays.ToString()) * 11];
+            sValues = new string[4 + Math.Max(int.Parse(dtEnumerator.TotalDays.ToString()), 0) * 11];
             // set up our result set with all of the tasks
             sSQLString = "select TASK_DESCRIPTION, CHARGE, CATEGORY, NOTES " +
                                 " from PTC_TASK where ";
             sSQLString = sSQLString +
                 "TASK_DATE >= '" + dtBegin.ToShortDateString() +
                 "' and TASK_DATE <= '" + dtEnd.ToShortDateString() + "' " +
-                "order by TASK_DESCRIPTION, CHARGE, CATEGORY";
+                "order by TASK_DESCRIPTION, CHARGE, CATEGORY, NOTES";
             Recordset rs = cn.Execute(sSQLString);
 
             if (!rs.EOF)
@@ -1169,32 +1178,30 @@ namespace PocketTimeCard
 
                 foreach (FieldCollection fc1 in rs)
                 {
-                    // The outer rows are sorted by description, charge and category, so a change
-                    // in any of the four trimmed fields marks a new group. Each new group gets its
-                    // own query for all of its rows in the range.
-                    if (sPrevious1 != fc1[0].ToString().Trim() ||
-                        sPrevious2 != fc1[1].ToString().Trim() ||
-                        sPrevious3 != fc1[2].ToString().Trim() ||
-                        sPrevious4 != fc1[3].ToString().Trim())
+                    // The outer rows are sorted by all four fields, so a change in any of them marks
+                    // a new group. Each new group gets its own query for all of its rows in the
+                    // range.
+                    if (sPrevious1 != fc1[0].ToString() ||
+                        sPrevious2 != fc1[1].ToString() ||
+                        sPrevious3 != fc1[2].ToString() ||
+                        sPrevious4 != fc1[3].ToString())
                     {
                         sSQLString = "select * from PTC_TASK where ";
-                        // An empty field is matched with < 'a' rather than = '', so the group also
-                        // takes in rows whose value compares below 'a'.
                         sSQLString +=
                             fc1["TASK_DESCRIPTION"].ToString() == String.Empty ?
-                            " TASK_DESCRIPTION<'a'" :
+                            " TASK_DESCRIPTION=''" :
                             "TASK_DESCRIPTION='" + TaskDB.FormatForInsertion(fc1["TASK_DESCRIPTION"].ToString()) + "'";
                         sSQLString +=
                             fc1["CHARGE"].ToString() == String.Empty ?
-                            " and CHARGE<'a'" :
+                            " and CHARGE=''" :
                             " and CHARGE='" + TaskDB.FormatForInsertion(fc1["CHARGE"].ToString()) + "'";
                         sSQLString +=
                             fc1["CATEGORY"].ToString() == String.Empty ?
-                            " and CATEGORY<'a'" :
+                            " and CATEGORY=''" :
                             " and CATEGORY='" + TaskDB.FormatForInsertion(fc1["CATEGORY"].ToString()) + "'";
                         sSQLString +=
                             fc1["NOTES"].ToString() == String.Empty ?
-                            " and NOTES<'a'" :
+                            " and NOTES=''" :
                             " and NOTES='" + TaskDB.FormatForInsertion(fc1["NOTES"].ToString()) + "'";
 
                         sSQLString = sSQLString +
@@ -1230,7 +1237,7 @@ namespace PocketTimeCard
                             DateTime dtPreviousDate = DateTime.MinValue;
                             foreach(FieldCollection fc in rs1)
                             {
-                                TimeSpan dtOffset = DateTime.Parse(fc["TASK_DATE"].ToString()) - dtBegin;
+                                TimeSpan dtOffset = DateTime.Parse(fc["TASK_DATE"].ToString()) - dtBegin.Date;
                                 // Rows are limited to dtBegin..dtEnd, so the offset falls between
                                 // 0 and TotalDays. A stored date with a time part gives a
                                 // fractional day count, and int.Parse throws on it.
@@ -1604,8 +1611,8 @@ namespace PocketTimeCard
 
         /// <summary>
         /// Adds the archive's rows dated dtBegin..dtEnd to the live file with their original
-        /// TASK_ID. Rows already in the live file are left in place. There is no catch, so any
-        /// exception reaches the caller.
+        /// TASK_ID, or the next free one when a live task has taken it since. Rows already in the
+        /// live file are left in place. There is no catch, so any exception reaches the caller.
         /// </summary>
         public static void RestoreArchive(string sDBName, DateTime dtBegin, DateTime dtEnd)
         {
@@ -1648,8 +1655,11 @@ namespace PocketTimeCard
                 {
                     foreach (FieldCollection fc in rs)
                     {
+                        string sID = fc["TASK_ID"].Value.ToString();
+                        if (TaskDB.GoToATask(int.Parse(sID))[0] != null)
+                            sID = TaskDB.GetNextValue().ToString();
                         sValues = "values (" +
-                            TaskDB.FormatForInsertion(fc["TASK_ID"].Value.ToString()) +
+                            TaskDB.FormatForInsertion(sID) +
                             ",'" +
                             DateTime.Parse(fc["TASK_DATE"].Value.ToString()).ToShortDateString() +
                             "','" +
@@ -1691,6 +1701,7 @@ namespace PocketTimeCard
             {
                 rs.Close();
             }
+            rs.Dispose();
             rs = null;
             TaskDB.Commit(ref cn, sDBName);
             TaskDB.Commit(ref cn2, TaskDB.DBName());
@@ -1792,6 +1803,7 @@ namespace PocketTimeCard
             {
                 rs.Close();
             }
+            rs.Dispose();
             rs = null;
             TaskDB.Commit(ref cn, sDBName);
             TaskDB.Commit(ref cn2, TaskDB.DBName());

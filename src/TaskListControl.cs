@@ -192,6 +192,20 @@ namespace PocketTimeCard
 
 		}
 
+		protected override void Dispose( bool disposing )
+		{
+			// What the constructor, CreateGdiObjects and the paints made.
+			tmrPopup.Dispose();
+			foreach ( IDisposable o in new IDisposable[] { m_fontSummary, m_fontDetails, m_penSep, m_penProgress,
+				m_brushText, m_brushClosedText, m_brushOpenText, m_brushSelText, m_brushSelBack, m_brushProgress,
+				m_brushProgressComplete, m_bmp, m_bmpCircles, m_icons[0], m_iconAttributes, backgroundImage } )
+			{
+				if ( o != null )
+					o.Dispose();
+			}
+			base.Dispose( disposing );
+		}
+
 		public void AddItem( TaskListItem item )
 		{
 			m_list.Add( item );
@@ -246,6 +260,7 @@ namespace PocketTimeCard
                 m_MousePosition.X-18, m_MousePosition.Y-18,
                  37, 36), 
               m_iDisplayedCircles * 37,0,  37,36, GraphicsUnit.Pixel,iconAttributes);
+              iconAttributes.Dispose();
             }
 
 			// blit items

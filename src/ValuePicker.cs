@@ -83,7 +83,7 @@ namespace PocketTimeCard
 					
 			m_strInitialValue = null;
 			m_strListValues = null;
-			
+			base.Dispose(disposing);
 		}
 
 		protected override void OnLostFocus(EventArgs e)
@@ -216,7 +216,7 @@ namespace PocketTimeCard
 				{
 					for (int i = 0; i < m_strListValues.Length; i++)
 					{
-						if (m_strListValues[i] != String.Empty) 
+						if (m_strListValues[i] != null && m_strListValues[i] != String.Empty) 
 						{
 							m_ListBox.Items.Add(m_strListValues[i].Trim());
 						}
@@ -253,6 +253,7 @@ namespace PocketTimeCard
 					if (m_iCurrentTimeIndex != -1) 
 					{
 						m_ListBox.Items.RemoveAt(m_iCurrentTimeIndex);
+						m_iCurrentTimeIndex = -1;
 					}
 
 					// Combines the date of entry 0 with the current clock time, so the comparisons
@@ -582,7 +583,7 @@ namespace PocketTimeCard
 		{
 			if (this.SelectionMemoryLength > 0)
 			{
-				string[] strTemp = new string[m_strListValues.Length];
+				string[] strTemp = new string[Math.Max(m_strListValues.Length, this.SelectionMemoryLength)];
 				m_strListValues.CopyTo(strTemp, 0);
 				
 				m_strListValues = ArrayFunctions.ReDimOneDimensionalStringArray(m_strListValues, this.SelectionMemoryLength); 
@@ -637,12 +638,21 @@ namespace PocketTimeCard
                 if (this.m_ListBox != null)
                 {
                     this.m_ListBox.Items.Clear(); // Refresh with new history
+                    // The current-time entry went with the old items.
+                    m_iCurrentTimeIndex = -1;
                     foreach (string item in m_strListValues)
                     {
                         if (item != null && item != string.Empty)
                         {
                             m_ListBox.Items.Add(item);
                         }
+                    }
+                    // A time list keeps its parsed values at the same indices as its items.
+                    if (this.Format == ValuePickerFormat.Time && m_ListBox.Items.Count > 0)
+                    {
+                        m_dtListValues = new DateTime[m_ListBox.Items.Count];
+                        for (i = 0; i < m_dtListValues.Length; i++)
+                            m_dtListValues[i] = DateTime.Parse(m_ListBox.Items[i].ToString());
                     }
                 }
             }

@@ -125,6 +125,14 @@ namespace PocketTimeCard
                             new RectangleF(8, 232, 224, 32));
 
       e.Graphics.DrawImage(drawingSurface, 0, 0);
+      gOffScreen.Dispose();
+      drawingSurface.Dispose();
+      imageBackground.Dispose();
+      imageAttribute.Dispose();
+      fBold.Dispose();
+      fNormal.Dispose();
+      blackBrush.Dispose();
+      blackPen.Dispose();
 
       base.OnPaint(e);
     }

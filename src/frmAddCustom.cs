@@ -130,7 +130,8 @@ namespace PocketTimeCard
 
 			Bitmap drawingSurface = new Bitmap(this.Width, this.Height);
 			Graphics gOffScreen = Graphics.FromImage(drawingSurface);
-			gOffScreen.FillRectangle(new SolidBrush(System.Drawing.SystemColors.Control), 0, 0, this.Width, this.Height);
+			SolidBrush bControl = new SolidBrush(System.Drawing.SystemColors.Control);
+			gOffScreen.FillRectangle(bControl, 0, 0, this.Width, this.Height);
 
 			if(m_bAdd)
 			{
@@ -185,6 +186,10 @@ namespace PocketTimeCard
 					4);
 			}
 			e.Graphics.DrawImage(drawingSurface, 0, 0);
+			gOffScreen.Dispose();
+			drawingSurface.Dispose();
+			bControl.Dispose();
+			bBlack.Dispose();
 
 			base.OnPaint(e);
 		}
@@ -192,6 +197,8 @@ namespace PocketTimeCard
 	    protected override void Dispose( bool disposing )
 		{
 			base.Dispose( disposing );
+			m_fNormal.Dispose();
+			m_fBold.Dispose();
 		}
 
 		#region Windows Form Designer generated code

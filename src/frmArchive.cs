@@ -139,7 +139,7 @@ namespace PocketTimeCard
 		protected override void OnPaint(PaintEventArgs e)
 		{
 			SolidBrush bBlack = new System.Drawing.SolidBrush(System.Drawing.SystemColors.WindowFrame);
-			Image imgScreen = new Bitmap(Global.LoadImage("ArchiveBackground.JPG"));
+			Image imgScreen = Global.LoadImage("ArchiveBackground.JPG");
 
 			Bitmap drawingSurface = new Bitmap(this.Width, this.Height);
 			Graphics gOffScreen = Graphics.FromImage(drawingSurface);
@@ -184,6 +184,10 @@ namespace PocketTimeCard
 				108);
 
 			e.Graphics.DrawImage(drawingSurface, 0, 0);
+			gOffScreen.Dispose();
+			drawingSurface.Dispose();
+			imgScreen.Dispose();
+			bBlack.Dispose();
 
 			base.OnPaint(e);
 		}
@@ -191,6 +195,8 @@ namespace PocketTimeCard
 	    protected override void Dispose( bool disposing )
 		{
 			base.Dispose( disposing );
+			m_fNormal.Dispose();
+			m_fBold.Dispose();
 		}
 
 		#region Windows Form Designer generated code

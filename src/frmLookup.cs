@@ -417,7 +417,7 @@ namespace PocketTimeCard
 								arDataList.Insert(iCount, strRecord);
 								bInserted = true;
 							}
-							else if (calItem.Subject.CompareTo(strCompare[1]) < 0)
+							else if (calItem.Subject == strCompare[0] && calItem.Start < DateTime.Parse(strCompare[1]))
 							{
 								arDataList.Insert(iCount, strRecord);
 								bInserted = true;
@@ -499,7 +499,7 @@ namespace PocketTimeCard
 				string strTodayShortDate = DateTime.Today.ToShortDateString();
 				// The code treats 1/1/4501 as "no date set", so this filter also selects tasks
 				// that have no start date.
-				string strRestrict = "[Complete] = false and [StartDate] <= \"" + strTodayShortDate + "\" or [StartDate] = \"1/1/4501\"";
+				string strRestrict = "[Complete] = false and [StartDate] <= \"" + strTodayShortDate + "\" or [Complete] = false and [StartDate] = \"1/1/4501\"";
 
 				PocketOutlook.ItemCollection taskItems = pocOutlook.GetDefaultFolder(Const.folderTaskConst).Items.Restrict(strRestrict);
 				taskItems.IncludeRecurrences = true;
@@ -601,10 +601,10 @@ namespace PocketTimeCard
 					// Pocket Outlook item indexes start at 1, hence iContact + 1.
 					contactItem = (PocketOutlook.Contact)contactItems.Item(iContact + 1);
 					bInserted = false;
-					string[] strRecord = new string[2];
+					string[] strRecord = new string[] { string.Empty, null };
 					// Example: last "Lee", first "Ann", middle "K" gives "Lee, Ann K". Last "Lee"
 					// with no first name gives "Lee". If all three names are empty, strRecord[0]
-					// stays null.
+					// stays empty.
 					if ((contactItem.LastName != string.Empty) && (contactItem.FirstName != string.Empty) && (contactItem.MiddleName != string.Empty))
 					{
 						strRecord[0] = contactItem.LastName + ", " + contactItem.FirstName + " " + contactItem.MiddleName;
@@ -640,7 +640,7 @@ namespace PocketTimeCard
 								arDataList.Insert(iCount, strRecord);
 								bInserted = true;
 							}
-							else if (strRecord[0].CompareTo(strCompare[0]) < 0)
+							else if (strRecord[1] == strCompare[1] && strRecord[0].CompareTo(strCompare[0]) < 0)
 							{
 								arDataList.Insert(iCount, strRecord);
 								bInserted = true;
@@ -661,6 +661,7 @@ namespace PocketTimeCard
 				this.m_ListBox.Refresh();
 
 				pocOutlook.Logoff();
+				pocOutlook.Dispose();
 				pocOutlook = null;
 				this.Invalidate();
 				this.Update();
@@ -755,11 +756,11 @@ namespace PocketTimeCard
 		{
 			OpenFileDialog fDialog = new OpenFileDialog();
 			if (mnuImport.Text == "Import Custom Category List")
-				fDialog.Filter= "Category List | .txt";
+				fDialog.Filter= "Category List | *.txt";
 			else if (mnuImport.Text == "Import Custom Description List")
-				fDialog.Filter = "Description List | .txt";
+				fDialog.Filter = "Description List | *.txt";
 			else
-				fDialog.Filter = "Project List | .txt";
+				fDialog.Filter = "Project List | *.txt";
 
 			fDialog.FilterIndex = 1;
 			fDialog.ShowDialog();

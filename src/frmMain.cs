@@ -368,7 +368,7 @@ namespace PocketTimeCard
         {
             OpenFileDialog dlg = new OpenFileDialog();
 
-            dlg.Filter = "Compact Database | .cdb";
+            dlg.Filter = "Compact Database | *.cdb";
             dlg.FilterIndex = 1;
             dlg.ShowDialog();
 
@@ -478,7 +478,7 @@ namespace PocketTimeCard
         {
             OpenFileDialog dlg = new OpenFileDialog();
 
-            dlg.Filter = "Compact Database | .cdb";
+            dlg.Filter = "Compact Database | *.cdb";
             dlg.FilterIndex = 1;
             dlg.ShowDialog();
 
@@ -514,14 +514,15 @@ namespace PocketTimeCard
         private void mnuImportCustomDescription_Click(object sender, System.EventArgs e)
         {
             OpenFileDialog dlg = new OpenFileDialog();
-            dlg.Filter = "Description List | .txt";
+            dlg.Filter = "Description List | *.txt";
             dlg.FilterIndex = 1;
             dlg.ShowDialog();
             if (dlg.FileName != string.Empty)
             {
-                ImportCustomList(dlg.FileName, "DescriptionList");
+                bool bSuccess = ImportCustomList(dlg.FileName, "DescriptionList");
                 dlg = null;
-                MessageBox.Show("Success importing custom descriptions.", Global.Const.AppName, MessageBoxButtons.OK, MessageBoxIcon.Information, MessageBoxDefaultButton.Button1);
+                if (bSuccess)
+                    MessageBox.Show("Success importing custom descriptions.", Global.Const.AppName, MessageBoxButtons.OK, MessageBoxIcon.Information, MessageBoxDefaultButton.Button1);
             }
             else
                 dlg = null;
@@ -583,14 +584,15 @@ namespace PocketTimeCard
         private void mnuImportCustomProject_Click(object sender, System.EventArgs e)
         {
             OpenFileDialog dlg = new OpenFileDialog();
-            dlg.Filter = "Project List | .txt";
+            dlg.Filter = "Project List | *.txt";
             dlg.FilterIndex = 1;
             dlg.ShowDialog();
             if (dlg.FileName != string.Empty)
             {
-                ImportCustomList(dlg.FileName, "ProjectList");
+                bool bSuccess = ImportCustomList(dlg.FileName, "ProjectList");
                 dlg = null;
-                MessageBox.Show("Success importing custom projects.", Global.Const.AppName, MessageBoxButtons.OK, MessageBoxIcon.Information, MessageBoxDefaultButton.Button1);
+                if (bSuccess)
+                    MessageBox.Show("Success importing custom projects.", Global.Const.AppName, MessageBoxButtons.OK, MessageBoxIcon.Information, MessageBoxDefaultButton.Button1);
             }
             else
                 dlg = null;
@@ -599,14 +601,15 @@ namespace PocketTimeCard
         private void mnuImportCustomCategory_Click(object sender, System.EventArgs e)
         {
             OpenFileDialog dlg = new OpenFileDialog();
-            dlg.Filter = "Category List | .txt";
+            dlg.Filter = "Category List | *.txt";
             dlg.FilterIndex = 1;
             dlg.ShowDialog();
             if (dlg.FileName != string.Empty)
             {
-                ImportCustomList(dlg.FileName, "CategoryList");
+                bool bSuccess = ImportCustomList(dlg.FileName, "CategoryList");
                 dlg = null;
-                MessageBox.Show("Success importing custom categories.", Global.Const.AppName, MessageBoxButtons.OK, MessageBoxIcon.Information, MessageBoxDefaultButton.Button1);
+                if (bSuccess)
+                    MessageBox.Show("Success importing custom categories.", Global.Const.AppName, MessageBoxButtons.OK, MessageBoxIcon.Information, MessageBoxDefaultButton.Button1);
             }
             else
                 dlg = null;
@@ -795,8 +798,10 @@ namespace PocketTimeCard
                             firstEmptyTime = true;
                         }
                     }
-                    // The new task's own id is excluded so it is never offered for stopping.
-                    StopAllActiveTasks(sStartActiveTimeCardTask, sTaskID);
+                    // The new task's own id is excluded so it is never offered for stopping. Others
+                    // are offered only while the new task runs, as in Copy.
+                    if (IsActive(sData))
+                        StopAllActiveTasks(sStartActiveTimeCardTask, sTaskID);
                 }
                 WaitCursor.Show(false);
             }
@@ -1102,7 +1107,10 @@ namespace PocketTimeCard
             WaitCursor.Show(true);
             int iTaskID = m_taskList.SelectedTask;
             if(iTaskID == 0)
+            {
+                WaitCursor.Show(false);
                 return;
+            }
             string[] sData = TaskDB.GoToATask(iTaskID);
             // The copy's date is reset to today before the form opens, so the user edits a task
             // for today.

@@ -260,6 +260,9 @@ namespace PocketTimeCard
 			m_vpEnd4.Dispose();
 			m_vpBegin5.Dispose();
 			m_vpEnd5.Dispose();
+			base.Dispose(disposing);
+			m_fNormal.Dispose();
+			m_fBold.Dispose();
 		}
 		private void InitializeComponentOptimized()
 		{
@@ -749,7 +752,7 @@ namespace PocketTimeCard
 		{
 			// The entered row becomes bold and the previous row returns to m_fNormal.
 			int iNewRow = 0;
-			Font fNew = new Font("Tahoma", 9.75F, System.Drawing.FontStyle.Bold);
+			Font fNew = m_fBold;
 			Font fOld = m_fNormal;
 
 			ValuePicker vp = (ValuePicker)sender;

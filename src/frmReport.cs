@@ -134,6 +134,20 @@ namespace PocketTimeCard
 		protected override void Dispose( bool disposing )
 		{
 			base.Dispose( disposing );
+			// What the first paint made, and the background (the two lists dispose it too).
+			if ( m_bmp != null )
+			{
+				m_bmp.Dispose();
+				m_graphics.Dispose();
+			}
+			if ( m_brushFrame != null )
+			{
+				m_brushFrame.Dispose();
+				m_penFrame.Dispose();
+				m_brushFore.Dispose();
+				m_brushDisabled.Dispose();
+			}
+			backgroundImage.Dispose();
 		}
 		#endregion
 
@@ -960,11 +974,10 @@ namespace PocketTimeCard
 				return;
 			}
 
-			TimeSpan ts = dpEndDate.Value - dpBeginDate.Value;
-			// TotalDays is parsed as an integer, so the begin and end values must be a whole
-			// number of days apart. There is one slot per day with both ends included, so a begin
-			// date six days before the end gives 6 + 1 = 7 slots.
-			int iArrayLength = int.Parse(ts.TotalDays.ToString()) + 1;
+			TimeSpan ts = dpEndDate.Value.Date - dpBeginDate.Value.Date;
+			// There is one slot per day with both ends included, so a begin date six days before
+			// the end gives 6 + 1 = 7 slots. A begin after the end gives none.
+			int iArrayLength = Math.Max(int.Parse(ts.TotalDays.ToString()) + 1, 0);
 			float [] timeUsed = new float[iArrayLength ];
 
 			// for each row in ar getting rid of same from further down in the list

@@ -189,6 +189,17 @@ namespace PocketTimeCard
 				// Height*(pages-1), e.g. 320 for page 2 when Height is 320.
 				m_PagesDrawn++;
 
+				// The bitmap grows by a page when the notes need more pages than it holds.
+				if (this.Height*m_PagesDrawn > m_bmp.Height)
+				{
+					Bitmap bmp = new Bitmap(Width, this.Height*m_PagesDrawn);
+					g.Dispose();
+					g = Graphics.FromImage(bmp);
+					g.DrawImageUnscaled(m_bmp, 0, 0);
+					m_bmp.Dispose();
+					m_bmp = bmp;
+				}
+
 				//draw the background
 				g.DrawImage(backgroundImage, 0, this.Height*(m_PagesDrawn-1));
 
@@ -213,6 +224,15 @@ namespace PocketTimeCard
 				m_bmp = null;
 				m_g.Dispose();
 				m_g = null;
+			}
+			// The brushes and pen are made by the first paint too.
+			if (m_brushFrame != null)
+			{
+				m_brushFrame.Dispose();
+				m_penFrame.Dispose();
+				m_brushFore.Dispose();
+				m_brushDisabled.Dispose();
+				m_brushLabel.Dispose();
 			}
 		}
 
@@ -294,7 +314,7 @@ namespace PocketTimeCard
 				if (m_g==null){
 					//initialize bitmap etc
 					m_bmp = new Bitmap(Width,Height*2);
-					// Bitmap holds two form heights, room for two pages.
+					// Bitmap holds two form heights, room for two pages; WriteNoteLine adds more.
 					m_g = Graphics.FromImage(m_bmp);
 
 					//paint background

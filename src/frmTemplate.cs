@@ -281,6 +281,7 @@ namespace PocketTimeCard
 		protected override void Dispose( bool disposing )
 		{
 			base.Dispose (disposing);
+			backgroundImage.Dispose();
 		}
 
 		private void InitializeComponent()

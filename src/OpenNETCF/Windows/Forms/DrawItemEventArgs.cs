@@ -55,9 +55,8 @@ namespace OpenNETCF.Windows.Forms
 		public virtual void DrawBackground()
 		{
 			Brush bkgrBrush;
-			// Compared with ==, so only a state exactly equal to Selected gets the highlight
-			// color.
-			if (state == DrawItemState.Selected)
+			// State is a set of flags: a selected item that also has the focus is highlighted too.
+			if ((state & DrawItemState.Selected) == DrawItemState.Selected)
 			{
 				bkgrBrush = new SolidBrush(SystemColors.Highlight);
 			}
@@ -69,6 +68,7 @@ namespace OpenNETCF.Windows.Forms
 			Rectangle rt = new Rectangle(rect.X + 1, rect.Y, rect.Width, rect.Height - 1);
 			rt.Y += 1;
 			graphics.FillRectangle(bkgrBrush, rt);
+			bkgrBrush.Dispose();
 		}
 
 		public virtual void DrawBackground(Color color)
@@ -78,6 +78,7 @@ namespace OpenNETCF.Windows.Forms
 			Rectangle rt = new Rectangle(rect.X + 1, rect.Y, rect.Width, rect.Height - 1);
 			rt.Y += 1;
 			graphics.FillRectangle(bkgrBrush, rt);
+			bkgrBrush.Dispose();
 		}
 
 		public virtual void DrawFocusRectangle()
@@ -88,7 +89,9 @@ namespace OpenNETCF.Windows.Forms
 			// Narrowed by one pixel and inset one pixel on each side, so a width of 100 becomes
 			// 97, starting at X + 1.
 			focus.Inflate(-1, 0);
-			graphics.DrawRectangle(new Pen(SystemColors.Highlight), focus);
+			Pen focusPen = new Pen(SystemColors.Highlight);
+			graphics.DrawRectangle(focusPen, focus);
+			focusPen.Dispose();
 		}
 	
 		public DrawItemState State
