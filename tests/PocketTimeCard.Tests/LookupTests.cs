@@ -41,11 +41,13 @@ namespace PocketTimeCard.Tests
 				frmLookup lookup = Lookup("contact|LastName=Lee|FirstName=Ann|MiddleName=K|CompanyName=Zeta",
 					"contact|LastName=Brown|FirstName=Bob|CompanyName=Acme",
 					"contact|LastName=Young|CompanyName=Mid",
+					"contact|FirstName=Zed|CompanyName=Nova",
+					"contact|CompanyName=Solo",
 					"appointment|Subject=Not a contact|Start=" + Today(0));
 				Ui.Click(lookup, "mnuContacts");
-				Assert.Equal(new[] { "Brown, Bob|Acme", "Lee, Ann K|Zeta", "Young|Mid" }, Listed(lookup));
+				Assert.Equal(new[] { "|Solo", "Zed|Nova", "Brown, Bob|Acme", "Lee, Ann K|Zeta", "Young|Mid" }, Listed(lookup));
 				Ui.Click(lookup, "mnuSortLine2");
-				Assert.Equal(new[] { "Brown, Bob|Acme", "Young|Mid", "Lee, Ann K|Zeta" }, Listed(lookup));
+				Assert.Equal(new[] { "Brown, Bob|Acme", "Young|Mid", "Zed|Nova", "|Solo", "Lee, Ann K|Zeta" }, Listed(lookup));
 				Assert.Equal("2", new Settings().GetString("ContactsSortOrder"));
 			});
 		}
@@ -73,6 +75,7 @@ namespace PocketTimeCard.Tests
 				File.WriteAllLines("PocketOutlook.txt", new[] {
 					"task|Subject=Write spec|StartDate=" + Today(-2) + "|DueDate=" + Today(3) + "|Body=Chapter 2 first",
 					"task|Subject=Done already|StartDate=" + Today(-2) + "|Complete=true",
+					"task|Subject=Done, never started|Complete=true",
 					"task|Subject=Next month|StartDate=" + Today(30),
 					"task|Subject=Any time" });
 				TaskDB.CreateDatabase(TaskDB.DBName());
@@ -134,10 +137,12 @@ namespace PocketTimeCard.Tests
 				Assert.Equal(new[] { "MTG|A meeting" }, Listed(lookup));
 
 				File.WriteAllLines("list.txt", new[] { "A,First", "B,Second" });
-				Ui.File(Path.GetFullPath("list.txt"));
+				string[] shown = null;
+				Ui.File(Path.GetFullPath("list.txt"), s => shown = s);
 				Ui.Message("OK");
 				Ui.Click(lookup, "mnuImport");
 				Assert.Equal(new[] { "A|First", "B|Second" }, Listed(lookup));
+				Assert.Contains("list.txt", shown);
 			});
 		}
 	}

@@ -119,6 +119,27 @@ namespace PocketTimeCard.Tests
 				Ui.Field<CheckBox>(report, "chkProjects").Checked = true;
 				string csv = Save(report, "mnuCSV", "report.csv");
 				Assert.Equal("Project," + D0 + "," + D1 + "\r\nP1,1.5 hrs,2.0 hrs.\r\nP2,3.0 hrs.,\r\n", csv);
+
+				// A begin date after the end date gives an empty report.
+				Ui.Field<DateTimePickerControl.DateTimePicker>(report, "dpBeginDate").Value = Day.AddDays(3);
+				Assert.Equal("Project\r\n", Save(report, "mnuCSV", "empty.csv"));
+			});
+		}
+
+		[Fact]
+		public void EachGroupOfTasksIsOneRowWhateverItsNotesAndEmptyFields()
+		{
+			Ui.Run(() =>
+			{
+				string[][] tasks = { Ui.Task(Day, "Design", "P1", "C1", "1.0 hrs."), Ui.Task(Day, "Design", "P1", "C1", "2.0 hrs."),
+					Ui.Task(Day.AddDays(1), "Design", "P1", "C1", "3.0 hrs."), Ui.Task(Day.AddDays(1), "Design", "P1", "C1", "4.0 hrs."),
+					Ui.Task(Day, "Build", "P1", "", "0.5 hrs."), Ui.Task(Day.AddDays(1), "Build", "P1", "Dev", "1.5 hrs.") };
+				tasks[0][5] = tasks[2][5] = "x";
+				tasks[1][5] = tasks[3][5] = "y";
+				Store(tasks);
+				string csv = Save(Report("Descriptions", "Categories", "Notes"), "mnuCSV", "report.csv");
+				Assert.Equal("Description,Category,Notes," + D0 + "," + D1 + "\r\nBuild,,,0.5 hrs.,\r\nBuild,Dev,,,1.5 hrs.\r\n" +
+					"Design,C1,x,1.0 hrs.,3.0 hrs.\r\nDesign,C1,y,2.0 hrs.,4.0 hrs.\r\n", csv);
 			});
 		}
 
@@ -172,7 +193,10 @@ namespace PocketTimeCard.Tests
 				main.Close();
 				Assert.True(template.IsDisposed);
 				// The task form that New never opened is left to the finalizer when the program ends.
-				Ui.Field<frmNewTask>(main, "m_frmEditTask").Dispose();
+				frmNewTask task = Ui.Field<frmNewTask>(main, "m_frmEditTask");
+				task.Dispose();
+				Assert.True(task.IsDisposed);
+				Assert.True(Ui.Field<ValuePicker>(task, "m_vpDescription").IsDisposed);
 			});
 		}
 

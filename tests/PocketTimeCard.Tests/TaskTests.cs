@@ -118,9 +118,12 @@ namespace PocketTimeCard.Tests
 				task[5] = string.Join(" ", Enumerable.Repeat("word", 400));
 				frmMain main = Ui.StartMain(task);
 				int[] pages = null;
+				bool bLastPageHasText = false;
 				Details(f =>
 				{
 					int iDrawn = Ui.Field<int>(f, "m_PagesDrawn");
+					System.Drawing.Bitmap bmp = Ui.Field<System.Drawing.Bitmap>(f, "m_bmp");
+					bLastPageHasText = Enumerable.Range(f.Height * (iDrawn - 1), f.Height).Any(y => Enumerable.Range(72, 60).Any(x => bmp.GetPixel(x, y).GetBrightness() < 0.3));
 					Ui.Call(f, "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, 10, f.Height - 5, 0));
 					int iAfterDown = Ui.Field<int>(f, "m_CurrentPage");
 					Ui.Call(f, "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, 10, 5, 0));
@@ -129,7 +132,8 @@ namespace PocketTimeCard.Tests
 				});
 				Ui.When<frmNewTask>(f => { Ui.Field<ValuePicker>(f, "m_vpDescription").Text = "Write more"; Ui.Menu(f, "Save"); });
 				TapTask(main);
-				Assert.True(pages[0] > 1);
+				Assert.True(pages[0] > 2);
+				Assert.True(bLastPageHasText);
 				Assert.Equal(new[] { 2, 1 }, pages.Skip(1));
 				Assert.Equal(new[] { "Write more" }, Ui.Listed(main));
 				Assert.Equal("10:00 AM", TaskDB.GoToATask(1)[8]);

@@ -35,6 +35,19 @@ namespace PocketTimeCard.Tests
 				Ui.Click(main, "mnuRestore");
 				Assert.Equal(new[] { "Kept" }, Ui.Listed(main));
 
+				// A backup with a row that cannot be copied leaves the data as it was.
+				using (InTheHand.AdoceNet.Connection cn = new InTheHand.AdoceNet.Connection())
+				{
+					cn.Open(sBackup);
+					cn.ExecuteNonQuery("update PTC_TASK set TASK_DATE = null");
+				}
+				Ui.File(sBackup);
+				Ui.Message("Yes");
+				Ui.Message("OK");
+				Ui.Click(main, "mnuRestore");
+				Assert.StartsWith("Restore of data un-successful.", Ui.Messages.Last());
+				Assert.Equal(new[] { "Kept" }, Ui.Listed(main));
+
 				File.WriteAllText("notes.cdb", "not a backup");
 				Ui.File(Path.GetFullPath("notes.cdb"));
 				Ui.Message("Yes");
@@ -77,7 +90,7 @@ namespace PocketTimeCard.Tests
 		{
 			Ui.Run(() =>
 			{
-				frmMain main = Ui.StartMain(Ui.Task(DateTime.Today.AddDays(-2), "Old"), Ui.Task(DateTime.Today, "Today's"));
+				frmMain main = Ui.StartMain(Ui.Task(DateTime.Today, "Today's"), Ui.Task(DateTime.Today.AddDays(-2), "Old"));
 				string sArchive = Path.GetFullPath("archive.cdb");
 				Ui.File(sArchive);
 				Ui.When<frmArchive>(f =>
@@ -88,6 +101,8 @@ namespace PocketTimeCard.Tests
 				Ui.Message("OK");
 				Ui.Click(main, "mnuArchive");
 				Assert.Equal(DateTime.Today, TaskDB.GetOldestDate(TaskDB.DBName()));
+				// A task made after the archive takes the freed id 2; the restored one gets 3.
+				TaskDB.AddNewTask(Ui.Task(DateTime.Today, "New"));
 
 				DateTime[] range = null;
 				Ui.File(sArchive);
@@ -95,7 +110,7 @@ namespace PocketTimeCard.Tests
 				Ui.Message("OK");
 				Ui.Click(main, "mnuArchiveRestore");
 				Assert.Equal(new[] { DateTime.Today.AddDays(-2), DateTime.Today.AddDays(-2) }, range);
-				Assert.Equal("Old", TaskDB.GoToATask(1)[2]);
+				Assert.Equal(new[] { "New", "Old" }, new[] { TaskDB.GoToATask(2)[2], TaskDB.GoToATask(3)[2] });
 
 				File.WriteAllText("list.txt", "A,First");
 				Ui.File(Path.GetFullPath("list.txt"));

@@ -114,12 +114,20 @@ namespace PocketTimeCard.Tests
 
 		/// <summary>
 		/// Queues an answer for the next file dialog: the path is typed as the file name and Save
-		/// or Open is clicked.
+		/// or Open is clicked. The names that the dialog lists go to Listed first.
 		/// </summary>
-		public static void File(string sPath)
+		public static void File(string sPath, Action<string[]> listed = null)
 		{
 			answers.Enqueue(new KeyValuePair<Func<Form, bool>, Action<Form>>(f => Find<Button>(f, b => b.Text == "Save" || b.Text == "Open") != null, f =>
 			{
+				if (listed != null)
+				{
+					// Typing a folder and Open shows what it holds.
+					Find<ComboBox>(f, c => c.Visible && !(c.Parent is ComboBox) && c.DropDownStyle == ComboBoxStyle.DropDown).Text = Path.GetDirectoryName(sPath);
+					Find<Button>(f, b => b.Text == "Open").PerformClick();
+					Pump();
+					listed(Find<ListView>(f, l => true).Items.Cast<ListViewItem>().Select(i => i.Text).ToArray());
+				}
 				Find<ComboBox>(f, c => c.Visible && !(c.Parent is ComboBox) && c.DropDownStyle == ComboBoxStyle.DropDown).Text = sPath;
 				Find<Button>(f, b => b.Text == "Save" || b.Text == "Open").PerformClick();
 			}));
