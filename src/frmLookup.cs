@@ -385,9 +385,9 @@ namespace PocketTimeCard
 				bool bInserted = false;
 
 				sTodayShortDate = DateTime.Today.ToShortDateString();
-				// The bounds are built from short date strings for today and today plus one day.
-				// Example: a date of 5/3 gives the range 5/3 to 5/4.
-				sRestrict = "[Start] >= \"" + sTodayShortDate + "\" and [Start] <= \"" + DateTime.Today.AddDays(1).ToShortDateString() + "\"";
+				// The bounds are built from short date strings for today and the day after tomorrow,
+				// which is left out. Example: a date of 5/3 gives 5/3 and 5/4 up to 5/5.
+				sRestrict = "[Start] >= \"" + sTodayShortDate + "\" and [Start] < \"" + DateTime.Today.AddDays(2).ToShortDateString() + "\"";
 
 				calItems = pocOutlook.GetDefaultFolder(Const.folderAppointmentConst).Items.Restrict(sRestrict);
 				calItems.IncludeRecurrences = true;
