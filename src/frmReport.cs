@@ -134,7 +134,7 @@ namespace PocketTimeCard
 		protected override void Dispose( bool disposing )
 		{
 			base.Dispose( disposing );
-			// What the first paint made, and the background (the two lists dispose it too).
+			// What the first paint made; the background goes with the two lists that hold it.
 			if ( m_bmp != null )
 			{
 				m_bmp.Dispose();
@@ -147,7 +147,6 @@ namespace PocketTimeCard
 				m_brushFore.Dispose();
 				m_brushDisabled.Dispose();
 			}
-			backgroundImage.Dispose();
 		}
 		#endregion
 

@@ -281,7 +281,6 @@ namespace PocketTimeCard
 		protected override void Dispose( bool disposing )
 		{
 			base.Dispose (disposing);
-			backgroundImage.Dispose();
 		}
 
 		private void InitializeComponent()
