@@ -396,11 +396,11 @@ namespace PocketTimeCard {
                     string strDisp = item.Description;
                     // Long descriptions are cut to 30 characters plus "...", so a 42-character
                     // string shows 33.
-                    if (strDisp.Length > 30) {
-                        strDisp = strDisp.Substring(0, 30) + "...";
+                    if (strDisp.Length > Const.TextLimit) {
+                        strDisp = strDisp.Substring(0, Const.TextLimit) + "...";
                     }
                     g.DrawString(strDisp, m_fontSummary, selected ? m_brushSelText : brush,
-                        (float)15, top+2);
+                        (float)Const.ColTask, top+2);
 
 					top += m_itemHeight;
                     // Skipped when the separator would fall on or below the bottom edge.

@@ -356,13 +356,13 @@ namespace PocketTimeCard
 					// become 43.
 					if (summary.Length > Const.TextLimit)
 						summary = summary.Substring(0, Const.TextLimit) + "...";
-					g.DrawString(summary, m_fontSummary, selected ? m_brushSelText : textBrush , 15, y + 2);
+					g.DrawString(summary, m_fontSummary, selected ? m_brushSelText : textBrush , Const.ColTask, y + 2);
 					string detail = currentItem.Description;
 					if (detail.Length > Const.TextLimit)
 						detail = detail.Substring(0, Const.TextLimit) + "...";
 					int yPos = y + m_textHeight;
 
-					g.DrawString(detail, m_fontDetails, selected ? m_brushSelText : textBrush, 15, yPos);
+					g.DrawString(detail, m_fontDetails, selected ? m_brushSelText : textBrush, Const.ColTask, yPos);
 
 					// step down
 					y += m_itemHeight;

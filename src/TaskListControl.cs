@@ -385,7 +385,7 @@ namespace PocketTimeCard
       
       g.DrawImage( backgroundImage, ClientRectangle, imageRect, GraphicsUnit.Pixel );
       
-      Rectangle rc = new Rectangle( 0, 0, Width-14, Height-1 );
+      Rectangle rc = new Rectangle( 0, 0, Width-Const.ScrollBarWidth, Height-1 );
 			
 			SolidBrush brush = null;
 			int y = 0;
@@ -414,15 +414,15 @@ namespace PocketTimeCard
         string temp = item.Description;
         // Text longer than 30 characters is cut to 30 and ends with "...", so at most 33
         // characters are drawn.
-        if (temp.Length > 30) { temp = temp.Substring(0,30)+"...";}
-        g.DrawString( temp, m_fontSummary, selected ? m_brushSelText : brush, (float)15, (float)(y+2) );
+        if (temp.Length > Const.TextLimit) { temp = temp.Substring(0,Const.TextLimit)+"...";}
+        g.DrawString( temp, m_fontSummary, selected ? m_brushSelText : brush, (float)Const.ColTask, (float)(y+2) );
 
         temp = item.Charge.ToString();
         if (item.Category.Trim().Length > 0)
           { temp += " (" + item.Category.ToString() + ")"; }
-        if (temp.Length > 30) { temp = temp.Substring(0,30)+"...";}
+        if (temp.Length > Const.TextLimit) { temp = temp.Substring(0,Const.TextLimit)+"...";}
         int y1 = y + (int)m_textHeight - (0);
-        g.DrawString(temp, m_fontDetails, selected ? m_brushSelText : brush, (float)15, (float)y1);
+        g.DrawString(temp, m_fontDetails, selected ? m_brushSelText : brush, (float)Const.ColTask, (float)y1);
 
 				// draw begin/end times and elapsed time
         int y2 = y + 2 * (int)m_textHeight - (0);
@@ -437,7 +437,7 @@ namespace PocketTimeCard
         // it too, and a task with no begin time shows an empty line.
         if (d != "") { d += " (" + item.ElapsedTime + ")";}
 
-        g.DrawString(d.ToString(), m_fontDetails, selected ? m_brushSelText : brush, (float)15, (float)y2);
+        g.DrawString(d.ToString(), m_fontDetails, selected ? m_brushSelText : brush, (float)Const.ColTask, (float)y2);
 
         y += m_itemHeight;
 				// A separator is drawn only when it falls inside the control.
@@ -463,8 +463,8 @@ namespace PocketTimeCard
 		{
 			// Progress is a percentage, scaled to the 48-pixel frame. A value of 50 fills 24
 			// pixels.
-			g.FillRectangle( enabled ? m_brushProgress : m_brushProgressComplete, x, y+2, (progress*48/100), 8 );
-			g.DrawRectangle( m_penProgress, x, y+2, 48, 8 );  // (52*????/100) 100% = 52px width
+			g.FillRectangle( enabled ? m_brushProgress : m_brushProgressComplete, x, y+2, (progress*Const.ProgressWidth/100), Const.ProgressHeight );
+			g.DrawRectangle( m_penProgress, x, y+2, Const.ProgressWidth, Const.ProgressHeight );  // (52*????/100) 100% = 52px width
       g.Dispose();
 		}
 
@@ -514,11 +514,11 @@ namespace PocketTimeCard
 			{
 				// The buffer and scroll bar placement are set on the first paint only. The right
 				// 14 pixels are left for the scroll bar.
-				m_bmp = new Bitmap( Width-14, Height );
+				m_bmp = new Bitmap( Width-Const.ScrollBarWidth, Height );
 
-				m_scrollBar.Left = Width - 14;
+				m_scrollBar.Left = Width - Const.ScrollBarWidth;
 				m_scrollBar.Top = 0;
-				m_scrollBar.Width = 14;
+				m_scrollBar.Width = Const.ScrollBarWidth;
 				m_scrollBar.Height = Height;
 			}
 		}

@@ -29,8 +29,7 @@ namespace PocketTimeCard
 			public const int folderAppointmentConst = 9;
 
 			/// <summary>
-			/// mnuImport_Click compares the menu text against these same strings as literals, so a
-			/// change here must be made there too.
+			/// The Import menu's text; mnuImport_Click tells the three lists apart by it.
 			/// </summary>
 			public const string sDescriptionImport = "Import Custom Description List";
 			public const string sProjectImport = "Import Custom Project List";
@@ -755,9 +754,9 @@ namespace PocketTimeCard
 		private void mnuImport_Click(object sender, EventArgs e)
 		{
 			OpenFileDialog fDialog = new OpenFileDialog();
-			if (mnuImport.Text == "Import Custom Category List")
+			if (mnuImport.Text == Const.sCategoryImport)
 				fDialog.Filter= "Category List | *.txt";
-			else if (mnuImport.Text == "Import Custom Description List")
+			else if (mnuImport.Text == Const.sDescriptionImport)
 				fDialog.Filter = "Description List | *.txt";
 			else
 				fDialog.Filter = "Project List | *.txt";
@@ -769,11 +768,11 @@ namespace PocketTimeCard
 			if ( fDialog.FileName != string.Empty)
 			{
 				bool bSuccess = false;
-				if (mnuImport.Text == "Import Custom Category List")
+				if (mnuImport.Text == Const.sCategoryImport)
 				{
 					bSuccess = ImportCustomList(fDialog.FileName, "CategoryList");
 				}
-				else if (mnuImport.Text == "Import Custom Description List")
+				else if (mnuImport.Text == Const.sDescriptionImport)
 				{
 					bSuccess = ImportCustomList(fDialog.FileName, "DescriptionList");
 				}
@@ -786,9 +785,9 @@ namespace PocketTimeCard
 				if (bSuccess)
 				{
 					LoadCustomList();
-					if (mnuImport.Text == "Import Custom Category List")
+					if (mnuImport.Text == Const.sCategoryImport)
 						MessageBox.Show("Success importing custom categories.", Global.Const.AppName, MessageBoxButtons.OK, MessageBoxIcon.Asterisk, MessageBoxDefaultButton.Button1 );
-					else if (mnuImport.Text == "Import Custom Description List")
+					else if (mnuImport.Text == Const.sDescriptionImport)
 						MessageBox.Show("Success importing custom descriptions.", Global.Const.AppName, MessageBoxButtons.OK, MessageBoxIcon.Asterisk, MessageBoxDefaultButton.Button1 );
 					else
 						MessageBox.Show("Success importing custom projects.", Global.Const.AppName, MessageBoxButtons.OK, MessageBoxIcon.Asterisk, MessageBoxDefaultButton.Button1 );

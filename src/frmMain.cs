@@ -202,8 +202,8 @@ namespace PocketTimeCard
 
             m_contextMenu = new System.Windows.Forms.ContextMenu();
             
-            // m_taskList_Popup renames MenuItems[0] to "Start Task" or "Stop Task", so the
-            // start/stop item must stay the first one added.
+            // m_taskList_Popup renames item Const.StartStopMenuItem, the first, to "Start Task" or
+            // "Stop Task", so the start/stop item must stay the first one added.
             MenuItem mi = new MenuItem();
             mi.Text = "StartStop Task";
             mi.Click += new System.EventHandler(this.mnuStartStop_Click);
@@ -1375,9 +1375,9 @@ namespace PocketTimeCard
             System.Drawing.Point pos = e.PopupPoint;
             string[] dr = TaskDB.GoToATask(m_taskList.SelectedTask);
             if (IsActive(dr))
-                m_contextMenu.MenuItems[0].Text = "Stop Task";
+                m_contextMenu.MenuItems[Const.StartStopMenuItem].Text = "Stop Task";
             else
-                m_contextMenu.MenuItems[0].Text = "Start Task";
+                m_contextMenu.MenuItems[Const.StartStopMenuItem].Text = "Start Task";
             m_contextMenu.Show(m_taskList, pos);
         }
 

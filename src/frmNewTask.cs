@@ -177,8 +177,8 @@ namespace PocketTimeCard
 			m_vpEnd4.Text = rs.Fields["END_TIME_4"].Value.ToString();
 			m_vpEnd5.Text = rs.Fields["END_TIME_5"].Value.ToString();
 			txtNotes.Text = rs.Fields["Notes"].Value.ToString();
-			// The recordset is closed only when State is 1, the open state in ADO.
-			if(rs.State==1)
+			// The recordset is closed only while it is open.
+			if(rs.State==(int)System.Data.ConnectionState.Open)
 				rs.Close();
 			rs.Dispose();
 			rs = null;

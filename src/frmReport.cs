@@ -1058,7 +1058,7 @@ namespace PocketTimeCard
             m_bSkipSIP = true;
 
 			// spawn frmTemplate
-            frmTemplate frmT = new frmTemplate(1);
+            frmTemplate frmT = new frmTemplate(frmTemplate.Const.OpenTemplate);
             
 			// spawn modal
             // new to set title: Modal Doesnt allow blank titles
@@ -1203,7 +1203,7 @@ namespace PocketTimeCard
             m_bSkipSIP = true;
 
 			// spawn frmTemplate
-            frmTemplate frmT = new frmTemplate(2);
+            frmTemplate frmT = new frmTemplate(frmTemplate.Const.SaveTemplate);
 			// spawn modal
             // new to set title: Modal Doesnt allow blank titles
             this.Text = "";
@@ -1281,7 +1281,7 @@ namespace PocketTimeCard
 		private void mnuDeleteTemplate_Click( object sender, System.EventArgs e)
 		{
 			// spawn frmTemplate
-            frmTemplate frmT = new frmTemplate(3);
+            frmTemplate frmT = new frmTemplate(frmTemplate.Const.DeleteTemplate);
 
 			// spawn modal
             // new to set title: Modal Doesnt allow blank titles
