@@ -400,7 +400,7 @@ namespace PocketTimeCard {
                         strDisp = strDisp.Substring(0, Const.TextLimit) + "...";
                     }
                     g.DrawString(strDisp, m_fontSummary, selected ? m_brushSelText : brush,
-                        (float)Const.ColTask, top+2);
+                        Const.ColTask, top+2);
 
 					top += m_itemHeight;
                     // Skipped when the separator would fall on or below the bottom edge.

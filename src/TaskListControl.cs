@@ -415,17 +415,17 @@ namespace PocketTimeCard
         // Text longer than 30 characters is cut to 30 and ends with "...", so at most 33
         // characters are drawn.
         if (temp.Length > Const.TextLimit) { temp = temp.Substring(0,Const.TextLimit)+"...";}
-        g.DrawString( temp, m_fontSummary, selected ? m_brushSelText : brush, (float)Const.ColTask, (float)(y+2) );
+        g.DrawString( temp, m_fontSummary, selected ? m_brushSelText : brush, Const.ColTask, y+2 );
 
         temp = item.Charge.ToString();
         if (item.Category.Trim().Length > 0)
           { temp += " (" + item.Category.ToString() + ")"; }
         if (temp.Length > Const.TextLimit) { temp = temp.Substring(0,Const.TextLimit)+"...";}
-        int y1 = y + (int)m_textHeight - (0);
-        g.DrawString(temp, m_fontDetails, selected ? m_brushSelText : brush, (float)Const.ColTask, (float)y1);
+        int y1 = y + m_textHeight;
+        g.DrawString(temp, m_fontDetails, selected ? m_brushSelText : brush, Const.ColTask, y1);
 
 				// draw begin/end times and elapsed time
-        int y2 = y + 2 * (int)m_textHeight - (0);
+        int y2 = y + 2 * m_textHeight;
         string d;
 			  if ( item.MultipleTimes )
 				  d = Const.MultipleTimes;
@@ -437,7 +437,7 @@ namespace PocketTimeCard
         // it too, and a task with no begin time shows an empty line.
         if (d != "") { d += " (" + item.ElapsedTime + ")";}
 
-        g.DrawString(d.ToString(), m_fontDetails, selected ? m_brushSelText : brush, (float)Const.ColTask, (float)y2);
+        g.DrawString(d.ToString(), m_fontDetails, selected ? m_brushSelText : brush, Const.ColTask, y2);
 
         y += m_itemHeight;
 				// A separator is drawn only when it falls inside the control.

@@ -127,10 +127,10 @@ namespace PocketTimeCard
 			ImageList imgList = new ImageList();
 			// Image order here is what ImageIndex refers to in tbMain_ButtonClick: 0 contacts, 1
 			// appointments, 2 tasks, 3 custom.
-			imgList.Images.Add((Image)Global.LoadImage("Contacts.bmp"));
-			imgList.Images.Add((Image)Global.LoadImage("appointments.bmp"));
-			imgList.Images.Add((Image)Global.LoadImage("tasks.bmp"));
-			imgList.Images.Add((Image)Global.LoadImage("custom.bmp"));
+			imgList.Images.Add(Global.LoadImage("Contacts.bmp"));
+			imgList.Images.Add(Global.LoadImage("appointments.bmp"));
+			imgList.Images.Add(Global.LoadImage("tasks.bmp"));
+			imgList.Images.Add(Global.LoadImage("custom.bmp"));
 			tbMain.ImageList = imgList;
 			// Buttons are added in the order tasks, contacts, appointments, custom. The Load
 			// methods push Buttons[0..3] in that order, while the click handler switches on

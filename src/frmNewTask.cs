@@ -580,8 +580,8 @@ namespace PocketTimeCard
 
 			// The headers sit 20 pixels right of and 15 pixels above the first row, for example
 			// "Start" at (61, 35).
-			m_graphics.DrawString("Start",m_fBold,m_brushFrame,(float)(m_vpBegin1.Left+20),(float)(m_vpBegin1.Top-15));
-			m_graphics.DrawString("Stop",m_fBold,m_brushFrame,(float)(m_vpEnd1.Left+20),(float)(m_vpEnd1.Top-15));
+			m_graphics.DrawString("Start",m_fBold,m_brushFrame,m_vpBegin1.Left+20,m_vpBegin1.Top-15);
+			m_graphics.DrawString("Stop",m_fBold,m_brushFrame,m_vpEnd1.Left+20,m_vpEnd1.Top-15);
 
 			e.Graphics.DrawImage(m_bmp, 0, 0);
 

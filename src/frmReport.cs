@@ -907,7 +907,7 @@ namespace PocketTimeCard
 				for( int j=0;j < arProjects.Count && !bInList; j++ )
 				{
 					sCheck = (string) arProjects[j];
-					if( sCheck == (string) s[1] )
+					if( sCheck == s[1] )
 					{
 						bInList = true;
 						break;
@@ -921,7 +921,7 @@ namespace PocketTimeCard
 					for( int j=0;j < arCategories.Count && !bInList; j++ )
 					{
 						sCheck = (string) arCategories[j];
-						if( sCheck == (string) s[2] )
+						if( sCheck == s[2] )
 						{
 							bInList = true;
 							break;
@@ -990,7 +990,7 @@ namespace PocketTimeCard
 				for( int j=i+1; j<ar.Count; j++ )
 				{
 					string [] c = (string[]) ar[j];
-					if(sCheck == (string) c[index])
+					if(sCheck == c[index])
 					{		
 						// zero out the above array
 						for( int a=0;a<iArrayLength;a++ )

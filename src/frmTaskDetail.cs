@@ -116,8 +116,8 @@ namespace PocketTimeCard
 
 		private void FillNextPosition(string sLabel, string sText, ref Graphics g)
 		{
-			g.DrawString(sLabel, m_lblLabel.Font, m_brushLabel, (float)m_lblLabel.Left, (float)m_lblLabel.Top);
-			g.DrawString(sText, m_lblDetail.Font, m_brushFrame, (float)m_lblDetail.Left, (float)m_lblDetail.Top);
+			g.DrawString(sLabel, m_lblLabel.Font, m_brushLabel, m_lblLabel.Left, m_lblLabel.Top);
+			g.DrawString(sText, m_lblDetail.Font, m_brushFrame, m_lblDetail.Left, m_lblDetail.Top);
 			// Both cursors drop by their own 16 px height, so each field takes one row.
 			m_lblLabel.Top = m_lblLabel.Bottom;
 			m_lblDetail.Top = m_lblDetail.Bottom;
@@ -129,7 +129,7 @@ namespace PocketTimeCard
 		/// </summary>
 		private void FillLastPosition(string sLabel, string sText, ref Graphics g)
 		{
-			g.DrawString(sLabel, m_lblLabel.Font, m_brushLabel, (float)m_lblLabel.Left, (float)m_lblLabel.Top);
+			g.DrawString(sLabel, m_lblLabel.Font, m_brushLabel, m_lblLabel.Left, m_lblLabel.Top);
 
 			//set up the details
 			m_lblDetail.Top = m_lblLabel.Bottom;
@@ -183,7 +183,7 @@ namespace PocketTimeCard
 			//check whether we have more content to paint and just got to the end of the client area
 			if (g.MeasureString(s, m_lblDetail.Font).Height+m_lblDetail.Bottom>this.Height*m_PagesDrawn)
 			{
-				g.DrawString("                    Next >>", m_lblDetail.Font, m_brushLabel, (float)m_lblDetail.Left, (float)m_lblDetail.Top);
+				g.DrawString("                    Next >>", m_lblDetail.Font, m_brushLabel, m_lblDetail.Left, m_lblDetail.Top);
 				m_lblDetail.Top = m_lblDetail.Bottom+6;
 				// Bounds paging in OnMouseDown. The new page's background starts at y =
 				// Height*(pages-1), e.g. 320 for page 2 when Height is 320.
@@ -204,11 +204,11 @@ namespace PocketTimeCard
 				g.DrawImage(backgroundImage, 0, this.Height*(m_PagesDrawn-1));
 
 				//print the previous comment
-				g.DrawString("                    << Prev", m_lblDetail.Font, m_brushLabel, (float)m_lblDetail.Left, (float)m_lblDetail.Top+4);
+				g.DrawString("                    << Prev", m_lblDetail.Font, m_brushLabel, m_lblDetail.Left, m_lblDetail.Top+4);
 				m_lblDetail.Top = m_lblDetail.Bottom;
 			}
 
-			g.DrawString(s, m_lblDetail.Font, m_brushFrame, (float)m_lblDetail.Left, (float)m_lblDetail.Top);
+			g.DrawString(s, m_lblDetail.Font, m_brushFrame, m_lblDetail.Left, m_lblDetail.Top);
 			m_lblDetail.Top = m_lblDetail.Bottom;
 		}
 
@@ -325,9 +325,9 @@ namespace PocketTimeCard
 					m_lblLabel.Location = new Point(8, 64);
 
 					//start drawing
-					m_g.DrawString(DateTime.Parse(m_dr[1].ToString()).ToShortDateString(), lblDate.Font, m_brushFrame, (float)lblDate.Left, (float)lblDate.Top);
-					m_g.DrawString(m_dr[2].ToString(), lblTaskDescription.Font, m_brushFrame, (float)lblTaskDescription.Left, (float)lblTaskDescription.Top);
-					m_g.DrawString(this.lblLine.Text, lblLine.Font, m_brushFrame, (float)lblLine.Left, (float)lblLine.Top);
+					m_g.DrawString(DateTime.Parse(m_dr[1].ToString()).ToShortDateString(), lblDate.Font, m_brushFrame, lblDate.Left, lblDate.Top);
+					m_g.DrawString(m_dr[2].ToString(), lblTaskDescription.Font, m_brushFrame, lblTaskDescription.Left, lblTaskDescription.Top);
+					m_g.DrawString(this.lblLine.Text, lblLine.Font, m_brushFrame, lblLine.Left, lblLine.Top);
 					
 					//fill individual labels
 					string sProject = m_dr[3].ToString().Trim();
