@@ -22,8 +22,7 @@ namespace PocketTimeCard
         {
             string[,] sSetting = { {"DBPath", "PTimeCard.cdb"}};
             Settings settings = new Settings(sSetting);
-            string sDBPath = settings.GetString("DBPath");
-            return sDBPath;
+            return settings.GetString("DBPath");
         }
 
         public static bool SetDBName(string sNewPath)
@@ -159,13 +158,11 @@ namespace PocketTimeCard
         /// </summary>
         public static string FormatForInsertion(string sValue)
         {
-            string sResult;
             if (sValue == null)
             {
                 return sValue;
             }
-            sResult = sValue.Replace("'", "''");
-            return sResult;
+            return sValue.Replace("'", "''");
         }
 
         /// <summary>
@@ -189,7 +186,6 @@ namespace PocketTimeCard
             cn2.Open(TaskDB.DBName());
 
             // Pull the task data
-            rs = new Recordset();
             rs = cn2.Execute("select * from PTC_TASK");
             StringBuilder sbSQL = new StringBuilder(1000);
 
@@ -345,7 +341,6 @@ namespace PocketTimeCard
             {
                 // Pull the task data
                 cn.Open(sDBName);
-                rs = new Recordset();
                 rs = cn.Execute("select " +
                                     "TASK_ID, " +
                                     "TASK_DATE, " +
@@ -367,11 +362,9 @@ namespace PocketTimeCard
                                     "from PTC_TASK");
 
                 // Pull the lookup data
-                rsLk = new Recordset();
                 rsLk = cn.Execute("select TASK_TYPE, TASK_ABBREVIATION, TASK_DESCRIPTION from PTC_LOOKUP");
 
                 // Pull the history data
-                rsHs = new Recordset();
                 rsHs = cn.Execute("select HISTORY_TYPE, ITEM_NUMBER, HISTORY_DESCRIPTION from PTC_HISTORY");
 
                 // All three source recordsets are opened before the live file is touched, so a
@@ -919,7 +912,6 @@ namespace PocketTimeCard
                 rs = cn.Execute(sSQL);
                 while (!rs.EOF)
                 {
-                    sValues = null;
                     sValues = new string[2];
                     sValues[0] = rs.Fields[0].ToString();
                     sValues[1] = rs.Fields[1].ToString();
@@ -1627,7 +1619,6 @@ namespace PocketTimeCard
             cn.Open(sDBName);
             cn2 = new Connection();
             cn2.Open(TaskDB.DBName());
-            rs = new Recordset();
             rs = cn.Execute("select * from PTC_TASK where TASK_DATE >= '" + dtBegin.ToShortDateString() +
                                 "' and TASK_DATE <= '" + dtEnd.ToShortDateString() + "'");
             sCommand = "insert into PTC_TASK (" +
@@ -1730,7 +1721,6 @@ namespace PocketTimeCard
             cn2.Open(TaskDB.DBName());
 
             // Pull the task data within the range
-            rs = new Recordset();
             rs = cn2.Execute("select * from PTC_TASK where TASK_DATE >= '" + dtBegin.ToShortDateString() +
                             "' and TASK_DATE <= '" + dtEnd.ToShortDateString() + "'");
             sCommand = "insert into PTC_TASK (" +

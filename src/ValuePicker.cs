@@ -400,11 +400,8 @@ namespace PocketTimeCard
 				// Reset title
 				this.TopLevelControl.Text = Global.Const.AppName;
 
-				string temp;
-				temp = frmLookup.SelectedText;
-
 				// An empty or null selection keeps the previous Text.
-				if (temp != string.Empty && temp != null) 
+				if (frmLookup.SelectedText != string.Empty && frmLookup.SelectedText != null) 
 				{
 					this.Text = frmLookup.SelectedText;
 					RecordHistory();

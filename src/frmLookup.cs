@@ -813,8 +813,7 @@ namespace PocketTimeCard
 					ArrayList arCustomList = new ArrayList();
 					string[] strValues = new string[2];
 					string sLine;
-					string commaDelimited = ",";
-					char[] charDelimiter = commaDelimited.ToCharArray();
+					char[] charDelimiter = ",".ToCharArray();
 
 					// The whole file is read before anything is deleted, so a read failure leaves
 					// the stored list unchanged.

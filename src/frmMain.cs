@@ -1372,13 +1372,12 @@ namespace PocketTimeCard
         /// </summary>
         private void m_taskList_Popup(object sender, PopupEventArgs e)
         {
-            System.Drawing.Point pos = e.PopupPoint;
             string[] dr = TaskDB.GoToATask(m_taskList.SelectedTask);
             if (IsActive(dr))
                 m_contextMenu.MenuItems[Const.StartStopMenuItem].Text = "Stop Task";
             else
                 m_contextMenu.MenuItems[Const.StartStopMenuItem].Text = "Start Task";
-            m_contextMenu.Show(m_taskList, pos);
+            m_contextMenu.Show(m_taskList, e.PopupPoint);
         }
 
         private void m_taskList_MouseDown(object sender, System.Windows.Forms.MouseEventArgs e)

@@ -826,9 +826,7 @@ namespace PocketTimeCard
         /// </summary>
         private void vpGroupBy_SelectedIndexChanged( object sender,System.EventArgs e )
 		{
-            string text = vpGroupBy.Text;
-
-			switch( text )
+			switch( vpGroupBy.Text )
 			{
 				case "None":
 					chkProjects.Enabled = true;

@@ -137,8 +137,7 @@ namespace PocketTimeCard
 
 			// Splits on space, CR and LF separately, so line breaks are not kept. "a\r\nb" gives
 			// "a", "", "b", which joins as "a  b".
-			string NewLineChar = " \r\n";
-			char[] NewLine = NewLineChar.ToCharArray();
+			char[] NewLine = " \r\n".ToCharArray();
 			
 			string[] sLines = sText.Split(NewLine);
 			string sRowText = "";

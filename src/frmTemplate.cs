@@ -341,8 +341,7 @@ namespace PocketTimeCard
 					ArrayList lviList = lstTemplates.Selected();
 					if(lviList.Count==1)
 					{
-						string lvi = (string) lviList[0];
-						return lvi;
+						return (string) lviList[0];
 					}
 				}
 				return string.Empty;
