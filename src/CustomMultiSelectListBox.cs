@@ -368,9 +368,9 @@ namespace PocketTimeCard {
         /// </summary>
         /// <param name="g">描画枠</param>
         private void DrawItems(Graphics g) {
-            Rectangle destRect = new Rectangle( 0, 0, backgroundImage.Width, backgroundImage.Height);
+            Rectangle srcRect = new Rectangle( 0, 0, backgroundImage.Width, backgroundImage.Height);
             // The whole background image is stretched to the client rectangle.
-            g.DrawImage(backgroundImage, ClientRectangle, destRect, GraphicsUnit.Pixel);
+            g.DrawImage(backgroundImage, ClientRectangle, srcRect, GraphicsUnit.Pixel);
             // Excludes the scroll bar, and is one pixel shorter so the bottom edge of the border
             // stays inside the bitmap.
             Rectangle rect = new Rectangle(0, 0, this.Width - Const.ScrollBarWidth, this.Height-1);

@@ -331,22 +331,22 @@ namespace PocketTimeCard
 			Rectangle rc = new Rectangle(0, 0, Width - Const.ScrollBarWidth, Height - 1);		// this is the drawing region
 			SolidBrush textBrush = null;
 			int y = 0;
-			int count = 0;
+			int index = 0;
 			// draw items
 			for (int i = 0; i < m_visibleCount; i++)
 			{
 				// get current item
-				count = i + m_topItem;
+				index = i + m_topItem;
 				// Rows past the end of the list show only the background.
-				if (count < m_list.Count)
+				if (index < m_list.Count)
 				{
 					// select drawing color
-					bool selected = m_selItem == count;
+					bool selected = m_selItem == index;
 					if (selected)
 						g.FillRectangle(m_brushSelBack, 0, y, rc.Width, m_itemHeight);
 
 					// get current listitem structure
-					LookupListItem currentItem = m_list[count] as LookupListItem;
+					LookupListItem currentItem = m_list[index] as LookupListItem;
 
 					// draw icon and text
 					textBrush  = m_brushText;

@@ -1139,7 +1139,7 @@ namespace PocketTimeCard
             ArrayList arResults = new ArrayList();
             string[] sValues;
 
-            TimeSpan dtEnumerator;
+            TimeSpan tsDays;
             string sSQLString;
 
             int iIndex;
@@ -1148,10 +1148,10 @@ namespace PocketTimeCard
             cn.Open(TaskDB.DBName());
 
             // Whole days between the dates; a begin after the end gives no rows.
-            dtEnumerator = dtEnd.Date - dtBegin.Date;
+            tsDays = dtEnd.Date - dtBegin.Date;
 
             // make an array of strings 4 columns plus eleven per day
-            sValues = new string[4 + Math.Max(int.Parse(dtEnumerator.TotalDays.ToString()), 0) * 11];
+            sValues = new string[4 + Math.Max(int.Parse(tsDays.TotalDays.ToString()), 0) * 11];
             // set up our result set with all of the tasks
             sSQLString = "select TASK_DESCRIPTION, CHARGE, CATEGORY, NOTES " +
                                 " from PTC_TASK where ";
@@ -1163,20 +1163,20 @@ namespace PocketTimeCard
 
             if (!rs.EOF)
             {
-                string sPrevious1 = String.Empty; // Task_Description
-                string sPrevious2 = String.Empty; // CHARGE
-                string sPrevious3 = String.Empty; // Category
-                string sPrevious4 = String.Empty; // Notes
+                string sPreviousDescription = String.Empty;
+                string sPreviousCharge = String.Empty;
+                string sPreviousCategory = String.Empty;
+                string sPreviousNotes = String.Empty;
 
                 foreach (FieldCollection fc1 in rs)
                 {
                     // The outer rows are sorted by all four fields, so a change in any of them marks
                     // a new group. Each new group gets its own query for all of its rows in the
                     // range.
-                    if (sPrevious1 != fc1[0].ToString() ||
-                        sPrevious2 != fc1[1].ToString() ||
-                        sPrevious3 != fc1[2].ToString() ||
-                        sPrevious4 != fc1[3].ToString())
+                    if (sPreviousDescription != fc1[0].ToString() ||
+                        sPreviousCharge != fc1[1].ToString() ||
+                        sPreviousCategory != fc1[2].ToString() ||
+                        sPreviousNotes != fc1[3].ToString())
                     {
                         sSQLString = "select * from PTC_TASK where ";
                         sSQLString +=
@@ -1213,27 +1213,27 @@ namespace PocketTimeCard
                             // BEGIN_TIME_1/END_TIME_1 through BEGIN_TIME_5/END_TIME_5. For
                             // example, a Monday to Wednesday range gives TotalDays 2 and a length
                             // of 4+3*11 = 37, and Wednesday (d = 2) fills slots 26 to 36.
-                            sValues = new string[4 + (int.Parse(dtEnumerator.TotalDays.ToString()) + 1) * 11];
+                            sValues = new string[4 + (int.Parse(tsDays.TotalDays.ToString()) + 1) * 11];
                             for (iIndex = 0; iIndex < sValues.Length; iIndex++)
                             {
                                 sValues[iIndex] = String.Empty;
                             }
                             sValues[0] = rs1.Fields["TASK_DESCRIPTION"].ToString();
-                            sPrevious1 = sValues[0].ToString();
+                            sPreviousDescription = sValues[0].ToString();
                             sValues[1] = rs1.Fields["CHARGE"].ToString();
-                            sPrevious2 = sValues[1].ToString();
+                            sPreviousCharge = sValues[1].ToString();
                             sValues[2] = rs1.Fields["CATEGORY"].ToString();
-                            sPrevious3 = sValues[2].ToString();
+                            sPreviousCategory = sValues[2].ToString();
                             sValues[3] = rs1.Fields["NOTES"].ToString();
-                            sPrevious4 = sValues[3].ToString();
+                            sPreviousNotes = sValues[3].ToString();
                             DateTime dtPreviousDate = DateTime.MinValue;
                             foreach(FieldCollection fc in rs1)
                             {
-                                TimeSpan dtOffset = DateTime.Parse(fc["TASK_DATE"].ToString()) - dtBegin.Date;
+                                TimeSpan tsOffset = DateTime.Parse(fc["TASK_DATE"].ToString()) - dtBegin.Date;
                                 // Rows are limited to dtBegin..dtEnd, so the offset falls between
                                 // 0 and TotalDays. A stored date with a time part gives a
                                 // fractional day count, and int.Parse throws on it.
-                                int iOffsetDays= int.Parse(dtOffset.TotalDays.ToString());
+                                int iOffsetDays= int.Parse(tsOffset.TotalDays.ToString());
                                 // A second entry on a date already filled closes the current row
                                 // and starts a fresh one with the same labels, so each row holds
                                 // at most one entry per day. For example, entries on Mon, Tue, Tue
@@ -1243,19 +1243,19 @@ namespace PocketTimeCard
                                 if (DateTime.Parse(fc["TASK_DATE"].ToString()) == dtPreviousDate)
                                 {
                                     arResults.Add(sValues);
-                                    sValues = new string[4 + (int.Parse(dtEnumerator.TotalDays.ToString()) + 1) * 11];
+                                    sValues = new string[4 + (int.Parse(tsDays.TotalDays.ToString()) + 1) * 11];
                                     for (int j = 0; j < sValues.Length; j++)
                                     {
                                         sValues[j] = String.Empty;
                                     }
                                     sValues[0] = rs1.Fields["TASK_DESCRIPTION"].ToString();
-                                    sPrevious1 = sValues[0].ToString();
+                                    sPreviousDescription = sValues[0].ToString();
                                     sValues[1] = rs1.Fields["CHARGE"].ToString();
-                                    sPrevious2 = sValues[1].ToString();
+                                    sPreviousCharge = sValues[1].ToString();
                                     sValues[2] = rs1.Fields["CATEGORY"].ToString();
-                                    sPrevious3 = sValues[2].ToString();
+                                    sPreviousCategory = sValues[2].ToString();
                                     sValues[3] = rs1.Fields["NOTES"].ToString();
-                                    sPrevious4 = sValues[3].ToString();
+                                    sPreviousNotes = sValues[3].ToString();
                                 }
                                 sValues[3 + iOffsetDays * 11 + 1] = fc["ELAPSED_TIME"].ToString();
                                 sValues[3 + iOffsetDays * 11 + 2] = fc["BEGIN_TIME_1"].ToString();

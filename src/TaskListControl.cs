@@ -96,10 +96,10 @@ namespace PocketTimeCard
     public event PopupEventHandler Popup
     {
       // The handler list is changed under the control's lock.
-      add   { lock(this) { o += value; } }
-      remove { lock(this) { o -= value; } }
+      add   { lock(this) { m_popup += value; } }
+      remove { lock(this) { m_popup -= value; } }
     }
-    PopupEventHandler o;
+    PopupEventHandler m_popup;
 
     /// <summary>
     /// property to  return SelectedTask
@@ -389,55 +389,55 @@ namespace PocketTimeCard
 			
 			SolidBrush brush = null;
 			int y = 0;
-			int p = 0;
+			int index = 0;
 
 			for ( int i = 0; i < m_visibleCount; i++ )
 			{
-				p = i + m_topItem;
-				if ( p >= m_list.Count )
+				index = i + m_topItem;
+				if ( index >= m_list.Count )
 					break;
 
-				bool selected = ( m_selItem == p );
+				bool selected = ( m_selItem == index );
 
 				// fill item background with highlight color if it is selected
 				if ( selected )
 					g.FillRectangle( m_brushSelBack, 0, y, rc.Width, m_itemHeight );
 
 				// choose appropriate brush to use with text it depends on state
-				TaskListItem item = (TaskListItem) m_list[p];
+				TaskListItem item = (TaskListItem) m_list[index];
 				if (item.ActiveTask)
 				  brush = m_brushOpenText;
 				else
 				  brush = m_brushText;
 
 				// draw item's text
-        string temp = item.Description;
+        string line = item.Description;
         // Text longer than 30 characters is cut to 30 and ends with "...", so at most 33
         // characters are drawn.
-        if (temp.Length > Const.TextLimit) { temp = temp.Substring(0,Const.TextLimit)+"...";}
-        g.DrawString( temp, m_fontSummary, selected ? m_brushSelText : brush, Const.ColTask, y+2 );
+        if (line.Length > Const.TextLimit) { line = line.Substring(0,Const.TextLimit)+"...";}
+        g.DrawString( line, m_fontSummary, selected ? m_brushSelText : brush, Const.ColTask, y+2 );
 
-        temp = item.Charge.ToString();
+        line = item.Charge.ToString();
         if (item.Category.Trim().Length > 0)
-          { temp += " (" + item.Category.ToString() + ")"; }
-        if (temp.Length > Const.TextLimit) { temp = temp.Substring(0,Const.TextLimit)+"...";}
+          { line += " (" + item.Category.ToString() + ")"; }
+        if (line.Length > Const.TextLimit) { line = line.Substring(0,Const.TextLimit)+"...";}
         int y1 = y + m_textHeight;
-        g.DrawString(temp, m_fontDetails, selected ? m_brushSelText : brush, Const.ColTask, y1);
+        g.DrawString(line, m_fontDetails, selected ? m_brushSelText : brush, Const.ColTask, y1);
 
 				// draw begin/end times and elapsed time
         int y2 = y + 2 * m_textHeight;
-        string d;
+        string times;
 			  if ( item.MultipleTimes )
-				  d = Const.MultipleTimes;
+				  times = Const.MultipleTimes;
         else if (item.BeginTime.Trim().Length > 0)
-          { d = item.BeginTime + " - " + item.EndTime; }
+          { times = item.BeginTime + " - " + item.EndTime; }
         else
-          { d = Const.NoTimes; }
+          { times = Const.NoTimes; }
         // Elapsed time is appended only when there is time text. A task with multiple times gets
         // it too, and a task with no begin time shows an empty line.
-        if (d != "") { d += " (" + item.ElapsedTime + ")";}
+        if (times != "") { times += " (" + item.ElapsedTime + ")";}
 
-        g.DrawString(d.ToString(), m_fontDetails, selected ? m_brushSelText : brush, Const.ColTask, y2);
+        g.DrawString(times, m_fontDetails, selected ? m_brushSelText : brush, Const.ColTask, y2);
 
         y += m_itemHeight;
 				// A separator is drawn only when it falls inside the control.
@@ -471,17 +471,17 @@ namespace PocketTimeCard
 		// return the index of item under a point defined by (x,y) on the control
 		public int HitTest( int x, int y )
 		{
-			int top = 0, i = 0, p = 0;
+			int top = 0, i = 0, index = 0;
 			for ( i = 0; i < m_visibleCount; i++ )
 			{
-				p = i + m_topItem;
-				if (p >= m_list.Count)
+				index = i + m_topItem;
+				if (index >= m_list.Count)
 					return -1;
 
 				// The bounds are strict, so the row boundary pixels, where the separator lines are
 				// drawn, return -1.
 				if (y > top && y < top + m_itemHeight)
-					return p;
+					return index;
 
 				top += m_itemHeight;
 				if (top > Height)
@@ -539,7 +539,7 @@ namespace PocketTimeCard
           // Clearing the press position before raising Popup keeps the circles off the next paint
           // and makes OnClick skip the base Click, so a long press raises Popup but not Click.
           m_MousePosition = null;
-          o(this, new PopupEventArgs(pt));
+          m_popup(this, new PopupEventArgs(pt));
         }
         else
         {

@@ -85,22 +85,20 @@ namespace PocketTimeCard {
 
 
 		/// <summary>
-		/// Parameters share the field names, so the this-qualified property setters do the storing.
 		/// No argument is checked, so the text fields can be null.
 		/// </summary>
-		public TaskListItem(int m_taskID, string m_description, string m_charge, string m_category, string m_begin_time, string m_end_time, string m_elapsed_time, bool m_ShowTimeSpan, bool m_bMultipleTimes, bool m_bActiveTask ) {
+		public TaskListItem(int taskID, string description, string charge, string category, string beginTime, string endTime, string elapsedTime, bool showTimeSpan, bool multipleTimes, bool activeTask ) {
 
-			this.TaskID					= m_taskID;
-			this.Description    = m_description;
-			this.Charge					= m_charge;
-			this.Category				= m_category;
-			this.BeginTime			= m_begin_time;
-			this.EndTime				= m_end_time;
-			this.MultipleTimes	= m_bMultipleTimes;
-			this.ElapsedTime		= m_elapsed_time;
-			this.ShowTimeSpan		= m_ShowTimeSpan;
-			this.MultipleTimes	= m_bMultipleTimes;
-			this.ActiveTask			= m_bActiveTask;
+			this.TaskID					= taskID;
+			this.Description    = description;
+			this.Charge					= charge;
+			this.Category				= category;
+			this.BeginTime			= beginTime;
+			this.EndTime				= endTime;
+			this.MultipleTimes	= multipleTimes;
+			this.ElapsedTime		= elapsedTime;
+			this.ShowTimeSpan		= showTimeSpan;
+			this.ActiveTask			= activeTask;
 		}
 
 

@@ -375,24 +375,24 @@ namespace PocketTimeCard
 			if (this.HasLookup && m_ListBox.SelectedIndex == 0)
 			{
 				string strOriginal = this.Text;
-				string strLList = "";
+				string strListName = "";
 
 				switch (m_ListBox.Text)
 				{
 					case "Lookup Description...":
-						strLList = "DescriptionList";
+						strListName = "DescriptionList";
 						break;
 
 					case "Lookup Project...":
-						strLList = "ProjectList";
+						strListName = "ProjectList";
 						break;
 
 					case "Lookup Category...":
-						strLList = "CategoryList";
+						strListName = "CategoryList";
 						break;
 				}
 
-				frmLookup frmLookup = new frmLookup(strLList); 
+				frmLookup frmLookup = new frmLookup(strListName); 
 				// set title to nothing so it wont be displayed in lookup form
 				this.TopLevelControl.Text = "";
 				

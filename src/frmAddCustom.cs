@@ -28,7 +28,7 @@ namespace PocketTimeCard
 		public bool m_bCancel;
 		private Image m_backgroundImage;
 		private string m_sListName;
-		private ArrayList m_ar;
+		private ArrayList m_customList;
 		private CustomMultiSelectListBox lstCustom; 
 
 		/// <summary>
@@ -48,7 +48,7 @@ namespace PocketTimeCard
 			else
 			{
 				m_bAdd = false;
-				m_ar = sCustomList;
+				m_customList = sCustomList;
 			}
 
 			m_sListName = sListName;
@@ -84,14 +84,14 @@ namespace PocketTimeCard
 				this.lstCustom.Parent = this;
 
 				string[] abbreviationDescription = new string[2];
-				for(int i = 0; i < m_ar.Count; i++)
+				for(int i = 0; i < m_customList.Count; i++)
 				{
 					// A non-string[] element throws InvalidCastException here. Only the
 					// abbreviation (index 0) is listed.
-					abbreviationDescription = (string[])m_ar[i];
+					abbreviationDescription = (string[])m_customList[i];
 
-					CustomMultiSelectListItem column1 = new CustomMultiSelectListItem(abbreviationDescription[0].ToString());
-					this.lstCustom.AddItem(column1);
+					CustomMultiSelectListItem item = new CustomMultiSelectListItem(abbreviationDescription[0].ToString());
+					this.lstCustom.AddItem(item);
 				}
 
 			}

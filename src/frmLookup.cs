@@ -81,25 +81,25 @@ namespace PocketTimeCard
 			
 			m_settings = new Settings(strDefaults);
 
-			MenuItem mnuMain = new System.Windows.Forms.MenuItem();
-			mnuMain.Text = "View";
+			MenuItem mnuView = new System.Windows.Forms.MenuItem();
+			mnuView.Text = "View";
 
-			this.mainMenu1.MenuItems.Add(mnuMain);
+			this.mainMenu1.MenuItems.Add(mnuView);
 
 			this.mnuTasks = new System.Windows.Forms.MenuItem();
 			this.mnuTasks.Text = "Active Tasks";
 			this.mnuTasks.Click += new System.EventHandler(this.mnuTasks_Click);
-			mnuMain.MenuItems.Add( this.mnuTasks);
+			mnuView.MenuItems.Add( this.mnuTasks);
 
 			this.mnuContacts = new System.Windows.Forms.MenuItem();
 			this.mnuContacts.Text = "Pocket PC Contacts";
 			this.mnuContacts.Click += new System.EventHandler(this.mnuContacts_Click);
-			mnuMain.MenuItems.Add(mnuContacts);
+			mnuView.MenuItems.Add(mnuContacts);
 
 			this.mnuAppointments = new System.Windows.Forms.MenuItem();
 			this.mnuAppointments.Text = "Upcoming Appointments";
 			this.mnuAppointments.Click += new System.EventHandler(this.mnuAppointments_Click);
-			mnuMain.MenuItems.Add(mnuAppointments);
+			mnuView.MenuItems.Add(mnuAppointments);
 
 			m_sCustomList = sCustomList;
 			this.mnuCustom = new System.Windows.Forms.MenuItem();
@@ -112,7 +112,7 @@ namespace PocketTimeCard
 			// The form always opens on the custom list, so its menu item starts checked.
 			this.mnuCustom.Checked = true;
 			this.mnuCustom.Click += new System.EventHandler(this.mnuCustom_Click);
-			mnuMain.MenuItems.Add(mnuCustom);
+			mnuView.MenuItems.Add(mnuCustom);
 			
 
 			MenuItem mnuTools = new MenuItem();
@@ -162,7 +162,7 @@ namespace PocketTimeCard
 			// choices.
 			MenuItem mnuSort = new MenuItem();
 			mnuSort.Text = "-";
-			mnuMain.MenuItems.Add(mnuSort);
+			mnuView.MenuItems.Add(mnuSort);
 			
 
 
@@ -177,7 +177,7 @@ namespace PocketTimeCard
 			this.mnuSortLine1.Click += new System.EventHandler(this.mnuSortLine1_Click);
 			if (m_settings.GetString("CustomSortOrder") == "1")
 				this.mnuSortLine1.Checked = true;
-			mnuMain.MenuItems.Add(mnuSortLine1);
+			mnuView.MenuItems.Add(mnuSortLine1);
 
 			this.mnuSortLine2 = new System.Windows.Forms.MenuItem();
 			// The two sort items are shared by all four views. Each Load method rewrites their
@@ -186,7 +186,7 @@ namespace PocketTimeCard
 			this.mnuSortLine2.Click += new System.EventHandler(this.mnuSortLine2_Click);
 			if (m_settings.GetString("CustomSortOrder") == "2")
 				this.mnuSortLine2.Checked = true;
-			mnuMain.MenuItems.Add(mnuSortLine2);
+			mnuView.MenuItems.Add(mnuSortLine2);
 
 		
 			this.mnuImport = new System.Windows.Forms.MenuItem();

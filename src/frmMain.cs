@@ -153,10 +153,10 @@ namespace PocketTimeCard
         /// </summary>
         private void InitializeComponentOptimized()
         {
-            Font t = new Font("Tahoma", 9, FontStyle.Bold);
+            Font fBold = new Font("Tahoma", 9, FontStyle.Bold);
 
             m_dtPicker = new DateTimePickerControl.DateTimePicker();
-            m_dtPicker.Font = t;
+            m_dtPicker.Font = fBold;
             m_dtPicker.Bounds = new Rectangle(0, 4, 160, 16);
             m_dtPicker.BackColor = SystemColors.Control;
             m_dtPicker.ValueChanged += new System.EventHandler(this.dtPicker_ValueChanged);
@@ -193,7 +193,7 @@ namespace PocketTimeCard
             pbNextDay.Parent = this;
 
             m_taskList = new TaskListControl();
-            m_taskList.Font = t;
+            m_taskList.Font = fBold;
             m_taskList.Bounds = new Rectangle(0, 24, 240, 248);
             m_taskList.Popup += new PopupEventHandler(m_taskList_Popup);
             m_taskList.Click += new System.EventHandler(this.m_taskList_Click);
@@ -658,8 +658,8 @@ namespace PocketTimeCard
                 // One buffer is reused for every row, so ShowTask must copy values out and never
                 // keep the array itself.
                 string[] dr = new string[17];
-                int x = allTasks.Length/17;
-                for (int i=0;i<x;i++)
+                int iRows = allTasks.Length/17;
+                for (int i=0;i<iRows;i++)
                 {
                     for (int j=0;j<17;j++)
                         dr[j]=allTasks[i,j];
@@ -995,8 +995,8 @@ namespace PocketTimeCard
             if (allTasks != null)
             {
                 string[] dr = new string[17];
-                int x = allTasks.Length / 17;
-                for (int i = 0; i < x; i++)
+                int iRows = allTasks.Length / 17;
+                for (int i = 0; i < iRows; i++)
                 {
                     for (int j = 0; j < 17; j++)
                         dr[j] = allTasks[i, j];
@@ -1167,33 +1167,33 @@ namespace PocketTimeCard
             {
                 return "";
             }
-            DateTime te;
+            DateTime dtEnd;
             // Times are parsed onto the same day, so an end earlier than its begin gives a
             // negative span that lowers the total.
-            DateTime ds = DateTime.Parse(dr[8].ToString());
-            DateTime tmptme = DateTime.Parse(dr[7].ToString());
-            TimeSpan elapsedTime = ds.Subtract(tmptme);
+            DateTime dtFirstEnd = DateTime.Parse(dr[8].ToString());
+            DateTime dtBegin = DateTime.Parse(dr[7].ToString());
+            TimeSpan elapsedTime = dtFirstEnd.Subtract(dtBegin);
 
             if (dr[10].ToString().Trim() != "")
             {
-                te = DateTime.Parse(dr[10].ToString());
-                tmptme = DateTime.Parse(dr[9].ToString());
-                elapsedTime = elapsedTime.Add(te.Subtract(tmptme));
+                dtEnd = DateTime.Parse(dr[10].ToString());
+                dtBegin = DateTime.Parse(dr[9].ToString());
+                elapsedTime = elapsedTime.Add(dtEnd.Subtract(dtBegin));
                 if (dr[12].ToString().Trim() != "")
                 {
-                    te = DateTime.Parse(dr[12].ToString());
-                    tmptme = DateTime.Parse(dr[11].ToString());
-                    elapsedTime = elapsedTime.Add(te.Subtract(tmptme));
+                    dtEnd = DateTime.Parse(dr[12].ToString());
+                    dtBegin = DateTime.Parse(dr[11].ToString());
+                    elapsedTime = elapsedTime.Add(dtEnd.Subtract(dtBegin));
                     if (dr[14].ToString().Trim() != "")
                     {
-                        te = DateTime.Parse(dr[14].ToString());
-                        tmptme = DateTime.Parse(dr[13].ToString());
-                        elapsedTime = elapsedTime.Add(te.Subtract(tmptme));
+                        dtEnd = DateTime.Parse(dr[14].ToString());
+                        dtBegin = DateTime.Parse(dr[13].ToString());
+                        elapsedTime = elapsedTime.Add(dtEnd.Subtract(dtBegin));
                         if (dr[16].ToString().Trim() != "")
                         {
-                            te = DateTime.Parse(dr[16].ToString());
-                            tmptme = DateTime.Parse(dr[15].ToString());
-                            elapsedTime = elapsedTime.Add(te.Subtract(tmptme));
+                            dtEnd = DateTime.Parse(dr[16].ToString());
+                            dtBegin = DateTime.Parse(dr[15].ToString());
+                            elapsedTime = elapsedTime.Add(dtEnd.Subtract(dtBegin));
                         }
                     }
                 }
@@ -1335,9 +1335,9 @@ namespace PocketTimeCard
 
         private void mnuReportFavorite_Click(object sender, System.EventArgs e)
         {
-            MenuItem mnuString = (MenuItem)sender;
+            MenuItem mnuFavorite = (MenuItem)sender;
 
-            frmReport frmReport = new frmReport(mnuString.Text);
+            frmReport frmReport = new frmReport(mnuFavorite.Text);
             this.Text = "";
             frmReport.ShowDialog();
             this.Text = Global.Const.AppName;

@@ -298,10 +298,10 @@ namespace PocketTimeCard
 
 			// Slot 0 holds the lookup prompt before GetHistoryValues receives the array by ref.
 			// The five slots match the SelectionMemoryLength of 5.
-			string[] values = new string[5];
-			values[0] = "Lookup Description...";
-			TaskDB.GetHistoryValues("Description",ref values); 
-			this.m_vpDescription = new ValuePicker("",values);
+			string[] descValues = new string[5];
+			descValues[0] = "Lookup Description...";
+			TaskDB.GetHistoryValues("Description",ref descValues); 
+			this.m_vpDescription = new ValuePicker("",descValues);
 			this.m_vpDescription.SelectionMemoryLength = 5; 
 			this.m_vpDescription.HasLookup = true;
 			this.m_vpDescription.Font = m_fNormal;
@@ -311,10 +311,10 @@ namespace PocketTimeCard
 			this.m_vpDescription.NotesAvailable += new PocketTimeCard.NotesEventHandler(this.NotesAvailable);
 			this.m_vpDescription.Parent = this.tpInfo;
 
-			string[] lookValues = new string[5];
-			lookValues[0] = "Lookup Project...";
-			TaskDB.GetHistoryValues("Project",ref lookValues);
-			this.m_vpProject = new ValuePicker("",lookValues);
+			string[] projValues = new string[5];
+			projValues[0] = "Lookup Project...";
+			TaskDB.GetHistoryValues("Project",ref projValues);
+			this.m_vpProject = new ValuePicker("",projValues);
 			this.m_vpProject.SelectionMemoryLength = 5; 
 			this.m_vpProject.HasLookup = true;
 			this.m_vpProject.Font = m_fNormal;

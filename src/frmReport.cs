@@ -651,21 +651,21 @@ namespace PocketTimeCard
 				lstCategories.AddItem(listItem);
 			}
 			// get list of active categories
-			ArrayList arCategories = TaskDB.GetActiveCategories( dpBeginDate.Value,dpEndDate.Value );
+			ArrayList arActive = TaskDB.GetActiveCategories( dpBeginDate.Value,dpEndDate.Value );
 			// add all other categories
-			for (int j=0; j<arCategories.Count; j++)
+			for (int j=0; j<arActive.Count; j++)
 			{
 				bInList = false;
 				for (i=0; i<col.Count && !bInList; i++)
 				{
-					if(arCategories[j].ToString() == col[i].ToString())
+					if(arActive[j].ToString() == col[i].ToString())
 					{
 						bInList=true;
 					}
 				}
 				if (!bInList)
 				{
-					CustomMultiSelectListItem listItem = new CustomMultiSelectListItem(arCategories[j].ToString());
+					CustomMultiSelectListItem listItem = new CustomMultiSelectListItem(arActive[j].ToString());
 					lstCategories.AddItem(listItem);
 				}
 			}
@@ -688,22 +688,22 @@ namespace PocketTimeCard
 				lstProjects.AddItem(listItem);
 			}
 			// get list of active projects
-			arCategories.Clear();
-			arCategories = TaskDB.GetActiveProjects( dpBeginDate.Value,dpEndDate.Value );
+			arActive.Clear();
+			arActive = TaskDB.GetActiveProjects( dpBeginDate.Value,dpEndDate.Value );
 			// add all other projects
-			for(int j=0; j < arCategories.Count; j++)
+			for(int j=0; j < arActive.Count; j++)
 			{
 				bInList = false;
 				for( i=0; i<col.Count && !bInList; i++ )
 				{
-					if(arCategories[j].ToString() == col[i].ToString())
+					if(arActive[j].ToString() == col[i].ToString())
 					{
 						bInList=true;
 					}
 				}
 				if (!bInList)
 				{
-					CustomMultiSelectListItem listItem = new CustomMultiSelectListItem(arCategories[j].ToString());
+					CustomMultiSelectListItem listItem = new CustomMultiSelectListItem(arActive[j].ToString());
 					lstProjects.AddItem(listItem);
 				}
 			}

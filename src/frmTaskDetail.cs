@@ -137,15 +137,15 @@ namespace PocketTimeCard
 
 			// Splits on space, CR and LF separately, so line breaks are not kept. "a\r\nb" gives
 			// "a", "", "b", which joins as "a  b".
-			char[] NewLine = " \r\n".ToCharArray();
+			char[] separators = " \r\n".ToCharArray();
 			
-			string[] sLines = sText.Split(NewLine);
+			string[] sWords = sText.Split(separators);
 			string sRowText = "";
 			
 			SizeF sz;
-			foreach (string sLine in sLines)
+			foreach (string sWord in sWords)
 			{
-				sz = g.MeasureString(sRowText + " " + sLine, m_lblDetail.Font);
+				sz = g.MeasureString(sRowText + " " + sWord, m_lblDetail.Font);
 				// A word wider than the limit is never broken. It goes on a row of its own and can
 				// run past the edge.
 				if (sz.Width > this.Width-10)
@@ -154,17 +154,17 @@ namespace PocketTimeCard
 					WriteNoteLine(sRowText, ref g);
 
 					//and start this last one
-					sRowText = sLine;
+					sRowText = sWord;
 				}
 				else
 				{
 					if (sRowText.Length == 0)
 					{
-						sRowText = sLine;
+						sRowText = sWord;
 					}
 					else
 					{
-						sRowText += " " + sLine;
+						sRowText += " " + sWord;
 					}
 				}
 			}
@@ -348,66 +348,66 @@ namespace PocketTimeCard
 					}
 
 					//times
-					string sTime1_Start = m_dr[7].ToString().Trim();
-					string sTime1_End = m_dr[8].ToString().Trim();
-					string sTime1 = "";
+					string sTimeStart = m_dr[7].ToString().Trim();
+					string sTimeEnd = m_dr[8].ToString().Trim();
+					string sTimes = "";
 					// A pair is shown only when its start is set. An empty end gives e.g. "9:00 -
 					// ". Only the first pair gets the "Times:" label.
-					if (sTime1_Start.Length>0)
+					if (sTimeStart.Length>0)
 					{
-						sTime1 = sTime1_Start.ToString()+ " - " + sTime1_End.ToString();
+						sTimes = sTimeStart+ " - " + sTimeEnd;
 					}
-					if (sTime1.Length>0)
+					if (sTimes.Length>0)
 					{
-						FillNextPosition("Times:", sTime1, ref m_g);
-					}
-
-					sTime1_Start = m_dr[9].ToString().Trim();
-					sTime1_End = m_dr[10].ToString().Trim();
-					sTime1 = "";
-					if (sTime1_Start.Length>0)
-					{
-						sTime1 = sTime1_Start.ToString()+ " - " + sTime1_End.ToString();
-					}
-					if (sTime1.Length>0)
-					{
-						FillNextPosition("", sTime1, ref m_g);
+						FillNextPosition("Times:", sTimes, ref m_g);
 					}
 
-					sTime1_Start = m_dr[11].ToString().Trim();
-					sTime1_End = m_dr[12].ToString().Trim();
-					sTime1 = "";
-					if (sTime1_Start.Length>0)
+					sTimeStart = m_dr[9].ToString().Trim();
+					sTimeEnd = m_dr[10].ToString().Trim();
+					sTimes = "";
+					if (sTimeStart.Length>0)
 					{
-						sTime1 = sTime1_Start.ToString()+ " - " + sTime1_End.ToString();
+						sTimes = sTimeStart+ " - " + sTimeEnd;
 					}
-					if (sTime1.Length>0)
+					if (sTimes.Length>0)
 					{
-						FillNextPosition("", sTime1, ref m_g);
-					}
-
-					sTime1_Start = m_dr[13].ToString().Trim();
-					sTime1_End = m_dr[14].ToString().Trim();
-					sTime1 = "";
-					if (sTime1_Start.Length>0)
-					{
-						sTime1 = sTime1_Start.ToString()+ " - " + sTime1_End.ToString();
-					}
-					if (sTime1.Length>0)
-					{
-						FillNextPosition("", sTime1, ref m_g);
+						FillNextPosition("", sTimes, ref m_g);
 					}
 
-					sTime1_Start = m_dr[15].ToString().Trim();
-					sTime1_End = m_dr[16].ToString().Trim();
-					sTime1 = "";
-					if (sTime1_Start.Length>0)
+					sTimeStart = m_dr[11].ToString().Trim();
+					sTimeEnd = m_dr[12].ToString().Trim();
+					sTimes = "";
+					if (sTimeStart.Length>0)
 					{
-						sTime1 = sTime1_Start.ToString()+ " - " + sTime1_End.ToString();
+						sTimes = sTimeStart+ " - " + sTimeEnd;
 					}
-					if (sTime1.Length>0)
+					if (sTimes.Length>0)
 					{
-						FillNextPosition("", sTime1, ref m_g);
+						FillNextPosition("", sTimes, ref m_g);
+					}
+
+					sTimeStart = m_dr[13].ToString().Trim();
+					sTimeEnd = m_dr[14].ToString().Trim();
+					sTimes = "";
+					if (sTimeStart.Length>0)
+					{
+						sTimes = sTimeStart+ " - " + sTimeEnd;
+					}
+					if (sTimes.Length>0)
+					{
+						FillNextPosition("", sTimes, ref m_g);
+					}
+
+					sTimeStart = m_dr[15].ToString().Trim();
+					sTimeEnd = m_dr[16].ToString().Trim();
+					sTimes = "";
+					if (sTimeStart.Length>0)
+					{
+						sTimes = sTimeStart+ " - " + sTimeEnd;
+					}
+					if (sTimes.Length>0)
+					{
+						FillNextPosition("", sTimes, ref m_g);
 					}
 
 					//Notes field last, could be long

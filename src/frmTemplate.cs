@@ -293,16 +293,16 @@ namespace PocketTimeCard
 		/// </summary>
 		private void lstTemplates_SelectedItemChanged(object sender, EventArgs e)
 		{
-			ArrayList lviList = lstTemplates.Selected();
+			ArrayList arSelected = lstTemplates.Selected();
 
-			if (lviList.Count > 0)
+			if (arSelected.Count > 0)
 			{
-				string lvi = (string)lviList[0];
+				string sName = (string)arSelected[0];
 	
 				if (txtTemplateName!=null)
 				{
 					//Save
-					txtTemplateName.Text=lvi;
+					txtTemplateName.Text=sName;
 
 					//clear selection
 					lstTemplates.SelectAll(false);
@@ -338,10 +338,10 @@ namespace PocketTimeCard
 				else
 				{
 					//An OPEN..we expect only one here
-					ArrayList lviList = lstTemplates.Selected();
-					if(lviList.Count==1)
+					ArrayList arSelected = lstTemplates.Selected();
+					if(arSelected.Count==1)
 					{
-						return (string) lviList[0];
+						return (string) arSelected[0];
 					}
 				}
 				return string.Empty;
