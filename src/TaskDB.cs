@@ -10,7 +10,7 @@ namespace PocketTimeCard
 {
     /// <summary>
     /// Static access to the time-card database whose path comes from the DBPath setting. Each
-    /// method opens its own connection and releases it through Commit before returning.
+    /// method opens its own connection and releases it through CloseConnection before returning.
     /// </summary>
     public class TaskDB
     {
@@ -121,7 +121,7 @@ namespace PocketTimeCard
                                "HISTORY_TYPE varchar(30), " +
                                "ITEM_NUMBER int, " +
                                "HISTORY_DESCRIPTION varchar(100))");
-            TaskDB.Commit(ref cn, TaskDB.DBName());
+            TaskDB.CloseConnection(ref cn, TaskDB.DBName());
 
         }
 
@@ -142,13 +142,13 @@ namespace PocketTimeCard
                 // insert the index for the template table
                 cn.ExecuteNonQuery("create index idxPTC_TEMPLATE_TEMPLATE_NAME " +
                    "on PTC_TEMPLATE (TEMPLATE_NAME)");
-                TaskDB.Commit(ref cn, TaskDB.DBName());
+                TaskDB.CloseConnection(ref cn, TaskDB.DBName());
             }
             catch
             {
                 // The index statement is skipped when the table create throws, because both share
                 // this try.
-                TaskDB.Commit(ref cn, TaskDB.DBName());
+                TaskDB.CloseConnection(ref cn, TaskDB.DBName());
             }
         }
 
@@ -320,8 +320,8 @@ namespace PocketTimeCard
             }
             rs.Dispose();
             rs = null;
-            TaskDB.Commit(ref cn, sDBName);
-            TaskDB.Commit(ref cn2, TaskDB.DBName());
+            TaskDB.CloseConnection(ref cn, sDBName);
+            TaskDB.CloseConnection(ref cn2, TaskDB.DBName());
         }
 
         /// <summary>
@@ -504,15 +504,15 @@ namespace PocketTimeCard
                 rsHs.Dispose();
                 rsHs = null;
                 cn2.ExecuteNonQuery("commit transaction");
-                TaskDB.Commit(ref cn, sDBName);
-                TaskDB.Commit(ref cn2, TaskDB.DBName());
+                TaskDB.CloseConnection(ref cn, sDBName);
+                TaskDB.CloseConnection(ref cn2, TaskDB.DBName());
                 return true;
             }
             catch
             {
                 // Closing the live file's connection rolls back an unfinished restore.
-                TaskDB.Commit(ref cn, sDBName);
-                TaskDB.Commit(ref cn2, TaskDB.DBName());
+                TaskDB.CloseConnection(ref cn, sDBName);
+                TaskDB.CloseConnection(ref cn2, TaskDB.DBName());
                 return false;
             }
         }
@@ -566,7 +566,7 @@ namespace PocketTimeCard
                     rs.Dispose();
                     rs = null;
                 }
-                TaskDB.Commit(ref cn, TaskDB.DBName());
+                TaskDB.CloseConnection(ref cn, TaskDB.DBName());
                 return sList;
             }
             if (rs != null)
@@ -578,7 +578,7 @@ namespace PocketTimeCard
                 rs.Dispose();
                 rs = null;
             }
-            TaskDB.Commit(ref cn, TaskDB.DBName());
+            TaskDB.CloseConnection(ref cn, TaskDB.DBName());
             return null;
         }
 
@@ -612,7 +612,7 @@ namespace PocketTimeCard
                     rs.Dispose();
                     rs = null;
                 }
-                TaskDB.Commit(ref cn, TaskDB.DBName());
+                TaskDB.CloseConnection(ref cn, TaskDB.DBName());
                 return sResult;
             }
             catch (Exception)
@@ -626,7 +626,7 @@ namespace PocketTimeCard
                     rs.Dispose();
                     rs = null;
                 }
-                TaskDB.Commit(ref cn, TaskDB.DBName());
+                TaskDB.CloseConnection(ref cn, TaskDB.DBName());
                 return null;
             }
         }
@@ -668,22 +668,22 @@ namespace PocketTimeCard
                                       TaskDB.FormatForInsertion(NewRowData[16]) + "')";
                 cn.Open(TaskDB.DBName());
                 cn.ExecuteNonQuery(sInsert);
-                TaskDB.Commit(ref cn, TaskDB.DBName());
+                TaskDB.CloseConnection(ref cn, TaskDB.DBName());
                 return NewPK;
             }
             catch (Exception)
             {
-                TaskDB.Commit(ref cn, TaskDB.DBName());
+                TaskDB.CloseConnection(ref cn, TaskDB.DBName());
                 // No id when the insert threw: no task was saved.
                 return string.Empty;
             }
         }
 
         /// <summary>
-        /// Only closes and disposes the connection and clears the caller's variable through ref.
-        /// dbName is not read, and nothing else is done here.
+        /// Closes and disposes the connection and clears the caller's variable through ref.
+        /// dbName is not read.
         /// </summary>
-        private static void Commit(ref Connection cn, string dbName)
+        private static void CloseConnection(ref Connection cn, string dbName)
         {
             if (cn != null)
             {
@@ -722,7 +722,7 @@ namespace PocketTimeCard
                 }
                 rs.Dispose();
                 rs = null;
-                TaskDB.Commit(ref cn, TaskDB.DBName());
+                TaskDB.CloseConnection(ref cn, TaskDB.DBName());
                 return val;
             }
             catch (Exception)
@@ -736,7 +736,7 @@ namespace PocketTimeCard
                     rs.Dispose();
                     rs = null;
                 }
-                TaskDB.Commit(ref cn, TaskDB.DBName());
+                TaskDB.CloseConnection(ref cn, TaskDB.DBName());
                 return -1;
             }
         }
@@ -778,11 +778,11 @@ namespace PocketTimeCard
                 cn.ExecuteNonQuery("delete PTC_TASK where TASK_ID=" + int.Parse(rs[0].ToString()).ToString());
                 cn.ExecuteNonQuery(strSQL);
                 cn.ExecuteNonQuery("commit transaction");
-                TaskDB.Commit(ref cn, TaskDB.DBName());
+                TaskDB.CloseConnection(ref cn, TaskDB.DBName());
             }
             catch (Exception)
             {
-                TaskDB.Commit(ref cn, TaskDB.DBName());
+                TaskDB.CloseConnection(ref cn, TaskDB.DBName());
             }
         }
 
@@ -794,11 +794,11 @@ namespace PocketTimeCard
                 string strSQL = "delete PTC_TASK where TASK_ID=" + iTaskID.ToString();
                 cn.Open(TaskDB.DBName());
                 cn.ExecuteNonQuery(strSQL);
-                TaskDB.Commit(ref cn, TaskDB.DBName());
+                TaskDB.CloseConnection(ref cn, TaskDB.DBName());
             }
             catch (Exception)
             {
-                TaskDB.Commit(ref cn, TaskDB.DBName());
+                TaskDB.CloseConnection(ref cn, TaskDB.DBName());
             }
         }
 
@@ -834,7 +834,7 @@ namespace PocketTimeCard
                     rs.Dispose();
                     rs = null;
                 }
-                TaskDB.Commit(ref cn, TaskDB.DBName());
+                TaskDB.CloseConnection(ref cn, TaskDB.DBName());
             }
             catch (Exception)
             {
@@ -847,7 +847,7 @@ namespace PocketTimeCard
                     rs.Dispose();
                     rs = null;
                 }
-                TaskDB.Commit(ref cn, TaskDB.DBName());
+                TaskDB.CloseConnection(ref cn, TaskDB.DBName());
             }
         }
 
@@ -872,11 +872,11 @@ namespace PocketTimeCard
                         "')";
                     cn.ExecuteNonQuery(sSQL);
                 }
-                TaskDB.Commit(ref cn, TaskDB.DBName());
+                TaskDB.CloseConnection(ref cn, TaskDB.DBName());
             }
             catch (Exception)
             {
-                TaskDB.Commit(ref cn, TaskDB.DBName());
+                TaskDB.CloseConnection(ref cn, TaskDB.DBName());
             }
         }
 
@@ -986,11 +986,11 @@ namespace PocketTimeCard
                            "TASK_ABBREVIATION = '" + TaskDB.FormatForInsertion(sAbbreviation) + "'";
                 }
                 cn.ExecuteNonQuery(sSQL);
-                TaskDB.Commit(ref cn, TaskDB.DBName());
+                TaskDB.CloseConnection(ref cn, TaskDB.DBName());
             }
             catch (Exception)
             {
-                TaskDB.Commit(ref cn, TaskDB.DBName());
+                TaskDB.CloseConnection(ref cn, TaskDB.DBName());
             }
         }
 
@@ -1015,11 +1015,11 @@ namespace PocketTimeCard
                         TaskDB.FormatForInsertion(sLookupType) + "')";
                     cn.ExecuteNonQuery(sSQL);
                 }
-                TaskDB.Commit(ref cn, TaskDB.DBName());
+                TaskDB.CloseConnection(ref cn, TaskDB.DBName());
             }
             catch (Exception)
             {
-                TaskDB.Commit(ref cn, TaskDB.DBName());
+                TaskDB.CloseConnection(ref cn, TaskDB.DBName());
             }
         }
 
@@ -1058,7 +1058,7 @@ namespace PocketTimeCard
                     rs.Dispose();
                     rs = null;
                 }
-                TaskDB.Commit(ref cn, TaskDB.DBName());
+                TaskDB.CloseConnection(ref cn, TaskDB.DBName());
                 return sResults;
             }
             catch (Exception)
@@ -1072,7 +1072,7 @@ namespace PocketTimeCard
                     rs.Dispose();
                     rs = null;
                 }
-                TaskDB.Commit(ref cn, TaskDB.DBName());
+                TaskDB.CloseConnection(ref cn, TaskDB.DBName());
                 return sResults;
             }
         }
@@ -1111,7 +1111,7 @@ namespace PocketTimeCard
                     rs.Dispose();
                     rs = null;
                 }
-                TaskDB.Commit(ref cn, TaskDB.DBName());
+                TaskDB.CloseConnection(ref cn, TaskDB.DBName());
                 return sResults;
             }
             catch (Exception)
@@ -1125,7 +1125,7 @@ namespace PocketTimeCard
                     rs.Dispose();
                     rs = null;
                 }
-                TaskDB.Commit(ref cn, TaskDB.DBName());
+                TaskDB.CloseConnection(ref cn, TaskDB.DBName());
                 return sResults;
             }
         }
@@ -1295,7 +1295,7 @@ namespace PocketTimeCard
                 rs = null;
             }
 
-            TaskDB.Commit(ref cn, TaskDB.DBName());
+            TaskDB.CloseConnection(ref cn, TaskDB.DBName());
             return arResults;
         }
 
@@ -1324,11 +1324,11 @@ namespace PocketTimeCard
                         "')";
                     cn.ExecuteNonQuery(sSQL);
                 }
-                TaskDB.Commit(ref cn, TaskDB.DBName());
+                TaskDB.CloseConnection(ref cn, TaskDB.DBName());
             }
             catch
             {
-                TaskDB.Commit(ref cn, TaskDB.DBName());
+                TaskDB.CloseConnection(ref cn, TaskDB.DBName());
             }
         }
 
@@ -1362,7 +1362,7 @@ namespace PocketTimeCard
                     rs.Dispose();
                     rs = null;
                 }
-                TaskDB.Commit(ref cn, TaskDB.DBName());
+                TaskDB.CloseConnection(ref cn, TaskDB.DBName());
             }
             catch
             {
@@ -1375,7 +1375,7 @@ namespace PocketTimeCard
                     rs.Dispose();
                     rs = null;
                 }
-                TaskDB.Commit(ref cn, TaskDB.DBName());
+                TaskDB.CloseConnection(ref cn, TaskDB.DBName());
             }
             return arFavorites;
         }
@@ -1424,7 +1424,7 @@ namespace PocketTimeCard
                     rs.Dispose();
                     rs = null;
                 }
-                TaskDB.Commit(ref cn, TaskDB.DBName());
+                TaskDB.CloseConnection(ref cn, TaskDB.DBName());
             }
             catch (Exception)
             {
@@ -1437,7 +1437,7 @@ namespace PocketTimeCard
                     rs.Dispose();
                     rs = null;
                 }
-                TaskDB.Commit(ref cn, TaskDB.DBName());
+                TaskDB.CloseConnection(ref cn, TaskDB.DBName());
             }
             return arTemplateName;
         }
@@ -1477,7 +1477,7 @@ namespace PocketTimeCard
                     rs.Dispose();
                     rs = null;
                 }
-                TaskDB.Commit(ref cn, TaskDB.DBName());
+                TaskDB.CloseConnection(ref cn, TaskDB.DBName());
             }
             catch (Exception)
             {
@@ -1490,7 +1490,7 @@ namespace PocketTimeCard
                     rs.Dispose();
                     rs = null;
                 }
-                TaskDB.Commit(ref cn, TaskDB.DBName());
+                TaskDB.CloseConnection(ref cn, TaskDB.DBName());
             }
             return sSettings;
         }
@@ -1504,11 +1504,11 @@ namespace PocketTimeCard
                 string sSQL = "delete PTC_TEMPLATE where";
                 sSQL = sSQL + " TEMPLATE_NAME='" + TaskDB.FormatForInsertion(sTemplateName) + "'";
                 cn.ExecuteNonQuery(sSQL);
-                TaskDB.Commit(ref cn, TaskDB.DBName());
+                TaskDB.CloseConnection(ref cn, TaskDB.DBName());
             }
             catch
             {
-                TaskDB.Commit(ref cn, TaskDB.DBName());
+                TaskDB.CloseConnection(ref cn, TaskDB.DBName());
             }
         }
 
@@ -1538,7 +1538,7 @@ namespace PocketTimeCard
                     rs.Dispose();
                     rs = null;
                 }
-                TaskDB.Commit(ref cn, TaskDB.DBName());
+                TaskDB.CloseConnection(ref cn, TaskDB.DBName());
                 return dtOldest;
             }
             catch
@@ -1552,7 +1552,7 @@ namespace PocketTimeCard
                     rs.Dispose();
                     rs = null;
                 }
-                TaskDB.Commit(ref cn, TaskDB.DBName());
+                TaskDB.CloseConnection(ref cn, TaskDB.DBName());
                 return DateTime.MinValue;
             }
         }
@@ -1582,7 +1582,7 @@ namespace PocketTimeCard
                     rs.Dispose();
                     rs = null;
                 }
-                TaskDB.Commit(ref cn, TaskDB.DBName());
+                TaskDB.CloseConnection(ref cn, TaskDB.DBName());
                 return dtNewest;
             }
             catch
@@ -1596,7 +1596,7 @@ namespace PocketTimeCard
                     rs.Dispose();
                     rs = null;
                 }
-                TaskDB.Commit(ref cn, TaskDB.DBName());
+                TaskDB.CloseConnection(ref cn, TaskDB.DBName());
                 return DateTime.MinValue;
             }
         }
@@ -1694,8 +1694,8 @@ namespace PocketTimeCard
             }
             rs.Dispose();
             rs = null;
-            TaskDB.Commit(ref cn, sDBName);
-            TaskDB.Commit(ref cn2, TaskDB.DBName());
+            TaskDB.CloseConnection(ref cn, sDBName);
+            TaskDB.CloseConnection(ref cn2, TaskDB.DBName());
 
         }
 
@@ -1795,8 +1795,8 @@ namespace PocketTimeCard
             }
             rs.Dispose();
             rs = null;
-            TaskDB.Commit(ref cn, sDBName);
-            TaskDB.Commit(ref cn2, TaskDB.DBName());
+            TaskDB.CloseConnection(ref cn, sDBName);
+            TaskDB.CloseConnection(ref cn2, TaskDB.DBName());
             // Deletes run only after every copied row has been written and both connections are
             // closed. Each Delete opens its own connection to the live file. If the copy throws,
             // nothing is removed from the live file.
