@@ -600,8 +600,9 @@ namespace PocketTimeCard
 			// Cancel closes without any check; only Save reaches the validation below.
 			if(m_bCancel)  // no need to check
 				return;
-			// Focus moves off the time pickers before their Text is read.
-			m_vpDescription.Focus();
+			// Focus moves off the time pickers, to the tab control that shows whichever page is up,
+			// before their Text is read.
+			tcMain.Focus();
 
 			// This order must match the cases in SetTimeCtrlFocus, which focuses the control at
 			// the failing index.

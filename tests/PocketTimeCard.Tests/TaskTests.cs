@@ -65,10 +65,22 @@ namespace PocketTimeCard.Tests
 				Ui.Message("OK");
 				Ui.When<frmNewTask>(f => { Times(f, "11:00 AM", "10:00 AM"); Ui.Menu(f, "Save"); });
 				Ui.Message("OK");
+				// Save straight from the Stop field just typed in, with the Time page showing.
+				Ui.When<frmNewTask>(f =>
+				{
+					Times(f, "5:00 PM");
+					Ui.Field<TabControl>(f, "tcMain").SelectedIndex = 1;
+					ValuePicker stop = Ui.Field<ValuePicker>(f, "m_vpEnd1");
+					Ui.PostClick(stop);
+					Ui.Field<TextBox>(stop, "m_TextBox").Text = "4:00 PM";
+					Ui.Menu(f, "Save");
+				});
+				Ui.Message("OK");
 				Ui.When<frmNewTask>(f => Ui.Menu(f, "Cancel"));
 				Ui.Click(main, "mnuNew");
 				Assert.Equal(new[] { "You must have a 'start' for each 'stop' entered.",
 					"A 'gap' in the start/stop times has been detected.\n\rPlease correct.",
+					"A 'start' time can not happen before a 'stop' time.",
 					"A 'start' time can not happen before a 'stop' time." }, Ui.Messages);
 				Assert.Equal(1, TaskDB.GetNextValue());
 			});
